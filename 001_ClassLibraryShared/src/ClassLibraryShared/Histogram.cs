@@ -61,15 +61,14 @@ namespace ClassLibraryShared
         }
 
         /// <summary>
-        /// BinWidthJustify truncates; CenterJustify rounds, so 2.9 ms with 2 ms bins gives bin 1 or
-        /// 1. Any other mode, including the LeftJustify used by ISIhistogram, maps every value to
-        /// bin 0.
+        /// LeftJustify truncates; CenterJustify rounds, so 2.9 ms with 2 ms bins gives bin 1 or
+        /// 1. Any other mode maps every value to bin 0.
         /// </summary>
         int GetBinIndexFromValue(double val, HistogramMode mode)
         {
             switch (mode)
             {
-                case HistogramMode.BinWidthJustify:
+                case HistogramMode.LeftJustify:
                     return ((int)((val - minBinMilliseconds) / BinWidthMilliseconds));
                 case HistogramMode.CenterJustify:
                     double value = (val - minBinMilliseconds) / BinWidthMilliseconds;
