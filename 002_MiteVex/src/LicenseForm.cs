@@ -518,7 +518,7 @@ namespace MiteVex
         private void btnStartTrial_Click(object sender, EventArgs e)
         {
             ActivationForm form = new ActivationForm("Acquiring trial license...", this.trialLicenseKey
-                                                                , this.trialCustomerName, this.kt, this.PID_RangeStart, useLocalHost, logReporter);
+                                                                , this.trialCustomerName, this.kt ?? this.CreateLicenseKeyTemplate(this.trialLicenseKey), this.PID_RangeStart, useLocalHost, logReporter);
             if (form.IsActivated)
             {
                 this.XmlKey.SetProperty(LicenseForm.ValidationField1CustomerName, this.trialCustomerName);
@@ -581,8 +581,11 @@ namespace MiteVex
             // This template is very basic and may not fit your needs. Please refer to
             // http://activate.softactivate.com/documentation/index.html#Tutorial3.htm
 
-            string licenseKey = XmlKey.GetProperty(LicenseForm.PropertyNameLicenseKey);
+            return this.CreateLicenseKeyTemplate(XmlKey.GetProperty(LicenseForm.PropertyNameLicenseKey));
+        }
 
+        private LicenseTemplate CreateLicenseKeyTemplate(string licenseKey)
+        {
             if (licenseKey == null)
                 return null;
 
