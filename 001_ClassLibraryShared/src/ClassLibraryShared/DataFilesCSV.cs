@@ -3,7 +3,6 @@ using System.Text;
 using System.Windows.Forms;
 using System.IO;
 using System.Diagnostics;
-using WindowHelperLibrary;
 using QuaneTia;
 using System.Runtime.ExceptionServices;
 

@@ -575,7 +575,7 @@ namespace ClassLibraryShared
         }
         public override ReasonForStop ScanData(bool printText, bool printWaveformValues, bool printUnsortedUnits, bool printInvalidatedUnits, ScanMode scanMode, FileBase.SelectiveLoadParameters sl, EphysDataArray.TrodeGroupID group = null)
         {
-            bool clearEvents = EventAggregator.CheckBoxEvents;
+            CheckBox[] clearEvents = EventAggregator.CheckBoxEvents;
             // Guards against re-entry, for example from Application.DoEvents during a scan. A
             // nested call returns at once instead of rescanning.
             if (entries > 0)
