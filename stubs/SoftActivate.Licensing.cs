@@ -12,8 +12,6 @@ namespace SoftActivate.Licensing
 
 	public enum LICENSE_STATUS { Invalid, Expired, InvalidActivationKey, InvalidHardwareId }
 
-	public enum TIME_VALIDATION_METHOD { UseLocalTime }
-
 	public delegate void LicensingCompleteEventHandler();
 
 	public delegate void LicensingExceptionEventHandler(Exception ex);
@@ -64,7 +62,7 @@ namespace SoftActivate.Licensing
 
 		public DateTime LicenseExpirationDate { get { return DateTime.MinValue; } }
 		public LICENSE_STATUS LicenseStatus { get { return LICENSE_STATUS.Invalid; } }
-		public TIME_VALIDATION_METHOD TimeValidationMethod { get; set; }
+		public CrossPlatform.TIME_VALIDATION_METHOD TimeValidationMethod { get; set; }
 		public string ActivationKey { get { return null; } }
 		public string HardwareId { get { return null; } }
 
@@ -83,4 +81,5 @@ namespace SoftActivate.Licensing
 
 namespace SoftActivate.Licensing.CrossPlatform
 {
+	public enum TIME_VALIDATION_METHOD { UseLocalTime }
 }
