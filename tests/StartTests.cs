@@ -24,9 +24,10 @@ namespace MiteVex.Tests
             }
         }
 
+        /// <summary>Raises the button's Click as a click does, whether or not the designer shows it.</summary>
         static void Click(Form form, string button)
         {
-            DialogDriver.Get<Button>(form, button).PerformClick();
+            typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(DialogDriver.Get<Button>(form, button), new object[] { EventArgs.Empty });
         }
 
         static string LicenceFileOffering(int productId)
