@@ -19,6 +19,8 @@ namespace MiteVex.Tests
         readonly Timer timer = new Timer { Interval = 100 };
         public readonly List<string> Messages = new List<string>();
         public readonly List<Type> FormsSeen = new List<Type>();
+        bool pending;
+        readonly DateTime deadline = DateTime.Now.AddMinutes(1);
 
         public DialogDriver()
         {
@@ -48,11 +50,17 @@ namespace MiteVex.Tests
         void Step()
         {
             Form top = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible);
-            if (top == null || steps.Count == 0 || !steps.Peek().Key(top))
+            // A test whose windows never come ends by closing them, and fails instead of hanging.
+            if (DateTime.Now > deadline)
+                Application.OpenForms.Cast<Form>().Reverse().ToList().ForEach(f => f.Close());
+            if (pending || top == null || steps.Count == 0 || !steps.Peek().Key(top))
                 return;
             FormsSeen.Add(top.GetType());
-            // Dequeued first: the action may open a modal window, inside which the timer goes on.
-            steps.Dequeue().Value(top);
+            // Run after this tick: Mono's timer does not tick again inside its own handler, and the
+            // action may open a modal window that the next steps answer.
+            Action<Form> act = steps.Dequeue().Value;
+            pending = true;
+            top.BeginInvoke((MethodInvoker)(() => { pending = false; act(top); }));
         }
 
         static string MessageText(Form f)
@@ -63,7 +71,10 @@ namespace MiteVex.Tests
 
         public static T Get<T>(object o, string field)
         {
-            return (T)o.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+            Type type = o.GetType();
+            while (type.GetField(field, BindingFlags.NonPublic | BindingFlags.Instance) == null)
+                type = type.BaseType;
+            return (T)type.GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
         }
 
         public void Dispose()

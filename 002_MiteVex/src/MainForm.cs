@@ -145,6 +145,8 @@ namespace MiteVex
         private void registrationToolStripMenuItem_Click(object sender, EventArgs e)
         {
             Program.mainLicenseForm.ShowDialog(this);
+            // The dialog hides itself instead of closing, and Mono then leaves its owner disabled.
+            Enabled = true;
         }
 
         protected override void OnFormClosed(FormClosedEventArgs e)
