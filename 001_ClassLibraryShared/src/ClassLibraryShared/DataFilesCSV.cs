@@ -235,7 +235,7 @@ namespace ClassLibraryShared
                                 MessageBox.Show("Quitting file read.");
                                 break;
                             }
-                            if (sr.BaseStream.Position >= sr.BaseStream.Length)
+                            if (sr.EndOfStream)
                             {
                                 ReasonStopped = ReasonForStop.EndOfFile;
                                 break;
@@ -265,11 +265,12 @@ namespace ClassLibraryShared
                             // therefore throws, even though unknown types are tolerated below.
                             if (!short.TryParse(s[2], out tmpReadDataBlockHeader.ChannelID)) { throw new Exception("Error: data line has unparseable ID \"" + s[2] + "\""); }
                             if (!Int64.TryParse(s[1], out long longTimestamp)) { throw new Exception("Error: continuous channel header for channel " + tmpReadDataBlockHeader.ChannelID.ToString() + " has unparseable timestamp \"" + s[1] + "\""); }
+                            tmpReadDataBlockHeader.SetTimestamp(longTimestamp);
                             switch (s[0])
                             {
                                 // A spike line "Spike,1000,3,u,10,12,14" gives 7 fields, so its
                                 // waveform length is 7 - 4 = 3.
-                                case "Spike": tmpReadDataBlockHeader.Type = DataType.SpikeWaveform; tmpReadDataBlockHeader.NumberOfWaveforms = 1; tmpReadDataBlockHeader.NumberOfWordsInWaveform = s.Length - 4; break;
+                                case "Spike": tmpReadDataBlockHeader.Type = DataType.SpikeWaveform; tmpReadDataBlockHeader.NumberOfWaveforms = 1; tmpReadDataBlockHeader.NumberOfWordsInWaveform = s.Length - 4; short.TryParse(s[3], out tmpReadDataBlockHeader.Unit); break;
                                 case "Event": tmpReadDataBlockHeader.Type = DataType.Event; tmpReadDataBlockHeader.NumberOfWaveforms = 0; tmpReadDataBlockHeader.NumberOfWordsInWaveform = 0; break;
                                 // Continuous samples begin one field earlier than spikes.
                                 // "EEG/LFP,1000,2,5,6" gives 5 - 3 = 2 samples.

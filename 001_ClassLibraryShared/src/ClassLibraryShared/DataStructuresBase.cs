@@ -333,19 +333,100 @@ namespace ClassLibraryShared
             return false;
         }
 
+        /// <summary>
+        /// The file header's fields, then each spike, event and continuous channel with the
+        /// header's counts for it.
+        /// </summary>
         public void PrintAllHeaders(bool clearOldInfo, RichTextBox rtb)
         {
-            throw new NotImplementedException();
+            if (clearOldInfo) rtb.Clear();
+            FileHeader h = CurrentReadHeader;
+            StringBuilder sb = new StringBuilder();
+            sb.Append("File           : " + CurrentReadFilename + "\n");
+            sb.Append("Comment        : " + h.Comment + "\n");
+            sb.Append("Recorded       : " + h.Year + "/" + h.Month + "/" + h.Day + " " + h.Hour + ":" + h.Minute.ToString("D2") + ":" + h.Second.ToString("D2") + "\n");
+            sb.Append("AD frequency   : " + h.ADFrequency + " Hz (exact " + h.ExactAdFrequency + " Hz), waveforms " + h.WaveformFreq + " Hz\n");
+            sb.Append("Trodalness     : " + h.Trodalness + "\n");
+            sb.Append("Points per wave: " + h.NumPointsWaveAuxiliary + ", " + h.NumPointsPreThresholdAuxiliary + " before threshold\n");
+            sb.Append("Bits per sample: " + h.BitsPerSpikeSample + " spikes, " + h.BitsPerSlowSample + " continuous\n");
+            sb.Append("Max magnitude  : " + h.SpikeMaxMagnitudeMV_singleSided + " mV spikes, " + h.SlowMaxMagnitudeMV_singleSided + " mV continuous, preamp gain " + h.PreAmpGain + "\n");
+            sb.Append("Last timestamp : " + h.LastTimestampTicks + " ticks\n");
+            if (h.LostSamples > 0) sb.Append("Lost samples   : " + h.LostSamples + "\n");
+            sb.Append("Spike channels : " + h.NumSpikeChannels + "\n");
+            for (int i = 0; SpikeHeaderArray != null && i < SpikeHeaderArray.Length; i++)
+            {
+                SpikeChanHeader s = SpikeHeaderArray[i];
+                if (s == null) continue;
+                sb.Append("  " + s.ChannelID + "\t" + s.Name + "\tgain " + s.ChannelSpecificGain + "\tthreshold " + s.Threshold + "\ttimestamps " + h.GetTotalSpikeCount(s.ChannelID) + " (");
+                for (int unit = 0; unit < 5; unit++)
+                {
+                    sb.Append((unit > 0 ? ", " : "") + GetUnitName(unit, false) + " " + Count(h.TSCounts, s.ChannelID, unit));
+                }
+                int waveforms = 0;
+                for (int unit = 0; unit < 5; unit++) waveforms += Count(h.WFCounts, s.ChannelID, unit);
+                sb.Append("), waveforms " + waveforms + "\n");
+            }
+            sb.Append("Event channels : " + h.NumEventChannels + "\n");
+            for (int i = 0; EventHeaderArray != null && i < EventHeaderArray.Length; i++)
+            {
+                if (EventHeaderArray[i] != null) sb.Append("  " + EventHeaderArray[i].EventID + "\t" + EventHeaderArray[i].Name + "\tevents " + Count(h.EVCounts, EventHeaderArray[i].EventID) + "\n");
+            }
+            sb.Append("Continuous channels: " + h.NumContinuousChannels + "\n");
+            for (int i = 0; ContinuousHeaderArray != null && i < ContinuousHeaderArray.Length; i++)
+            {
+                ContinuousChannelHeader c = ContinuousHeaderArray[i];
+                if (c != null) sb.Append("  " + c.ChannelID + "\t" + c.Name + "\t" + c.ExactAdFrequency + " Hz\tgain " + c.ChannelSpecificGain + "\tsamples " + Count(h.ContinuousCounts, c.ChannelID) + "\n");
+            }
+            rtb.AppendText(sb.ToString());
         }
 
+        static int Count(int[] counts, int id)
+        {
+            return id >= 0 && id < counts.Length ? counts[id] : 0;
+        }
+
+        static int Count(int[,] counts, int id, int unit)
+        {
+            return id >= 0 && id < counts.GetLength(0) ? counts[id, unit] : 0;
+        }
+
+        /// <summary>
+        /// Before a scan of the data blocks: a waveform load that finds everything it would load
+        /// already stored is unnecessary; otherwise the progress starts at the file's length.
+        /// </summary>
         protected ReasonForStop PreScan(ScanMode scanMode, EphysDataArray.TrodeGroupID group)
         {
-            throw new NotImplementedException();
+            if (DataArray == null) return ReasonForStop.Error;
+            bool unnecessary = scanMode != ScanMode.Simple && scanMode != ScanMode.StoreEverythingAllowedBySelectiveLoadParameters;
+            for (int i = 0; i < DataArray.SingleWireArray.Length && unnecessary; i++)
+            {
+                bool wanted = scanMode == ScanMode.StoreUnstoredSpikeChannels || (scanMode == ScanMode.StoreTrodalGroup ? i / DataArray.Trodalness == group.TrodalGroupIndex
+                    : i == ((EphysDataArray.WireID)group).GetWireIndex());
+                if (wanted && !DataArray.SingleWireArray[i].HaveStoredSpikeWaveforms) unnecessary = false;
+            }
+            if (unnecessary) return ReasonForStop.ScanUnnecessary;
+            if (fs != null) readFileLength = fs.Length;
+            EventAggregator.UpdateProgressBar(0);
+            EventAggregator.TriggerSetStatusText("Reading " + Path.GetFileName(CurrentReadFilename));
+            DataArray.StartScan(scanMode);
+            return ReasonForStop.NotStopped;
         }
 
+        /// <summary>
+        /// After a scan that reached the end of the file: the first scan's counts go into the
+        /// header (ChangedCountsFlag set where they differ) and its last timestamp becomes the
+        /// recording's length.
+        /// </summary>
         protected void PostScan(ScanMode scanMode, EphysDataArray.TrodeGroupID group, long lastTimestamp, long elapsedMilliseconds)
         {
-            throw new NotImplementedException();
+            bool firstScan = !DataArray.EventAndContinuousCounts.EventCountsValid;
+            DataArray.EndScan(scanMode, group);
+            if (firstScan)
+            {
+                CurrentReadHeader.UpdateHeaderCountsFromDataArray(DataArray, true);
+                CurrentReadHeader.LastTimestampTicks = Math.Max(0, lastTimestamp);
+            }
+            EventAggregator.TriggerSetStatusText("Read " + Path.GetFileName(CurrentReadFilename) + " in " + elapsedMilliseconds + " ms");
         }
 
         public static int GetTrodalnessFromType(DataType t)
@@ -358,14 +439,65 @@ namespace ClassLibraryShared
             }
         }
 
+        /// <summary>
+        /// Adds an event channel found in the data but not in the header (channelID lies inside the
+        /// header's index table).
+        /// </summary>
         protected void AddEventHeader(int channelID, string name)
         {
-            throw new NotImplementedException();
+            int n = EventHeaderArray.Length;
+            Array.Resize(ref EventHeaderArray, n + 1);
+            EventHeaderArray[n] = new EventHeader(name, channelID);
+            CurrentReadHeader.NumEventChannels = n + 1;
+            CurrentReadHeader.getIndexFromEventChannelID[channelID] = (short)n;
+            Array.Resize(ref DataArray.EventIDs, n + 1);
+            DataArray.EventIDs[n] = channelID;
+            Array.Resize(ref DataArray.EventTimestamps, n + 1);
+            DataArray.EventTimestamps[n] = new System.Collections.Generic.List<long>();
+            Array.Resize(ref DataArray.EventAndContinuousCounts.NumCountedEvents, n + 1);
         }
 
+        /// <summary>
+        /// One line of the data listing for the data block just read, in the columns index,
+        /// ticks, seconds, type, ID, unit, name, then the values if wanted. Returns false (nothing
+        /// written) for a spike of a unit not to be listed: unsorted or invalidated.
+        /// </summary>
         protected bool PrintText(ref StringBuilder sb, int index, short[] spikeData, short[] continuousData, bool printUnsortedUnits, bool printInvalidatedUnits, bool printWaveformValues)
         {
-            throw new NotImplementedException();
+            DataBlockHeader b = tmpReadDataBlockHeader;
+            long ticks = b.GetEntireTimestamp();
+            sb.Append(index + "\t" + ticks + "\t" + (ticks / (double)CurrentReadHeader.ADFrequency).ToString("F5") + "\t");
+            short[] values = null;
+            int numValues = b.NumberOfWaveforms * b.NumberOfWordsInWaveform;
+            switch (b.Type)
+            {
+                case DataType.Event:
+                    int e = b.ChannelID >= 0 && b.ChannelID < CurrentReadHeader.getIndexFromEventChannelID.Length ? CurrentReadHeader.getIndexFromEventChannelID[b.ChannelID] : -1;
+                    sb.Append("event\t" + b.ChannelID + "\t\t" + (e >= 0 ? EventHeaderArray[e].Name : ""));
+                    break;
+                case DataType.ContinuousWaveform:
+                    int c = b.ChannelID >= 0 && b.ChannelID < CurrentReadHeader.getIndexFromSlowChannelID.Length ? CurrentReadHeader.getIndexFromSlowChannelID[b.ChannelID] : -1;
+                    sb.Append("continuous\t" + b.ChannelID + "\t\t" + (c >= 0 ? ContinuousHeaderArray[c].Name : ""));
+                    values = continuousData;
+                    break;
+                default:
+                    if ((b.Unit == 0 && !printUnsortedUnits) || (b.Unit < 0 && !printInvalidatedUnits))
+                    {
+                        sb.Clear();
+                        return false;
+                    }
+                    int s = b.ChannelID >= 0 && b.ChannelID < CurrentReadHeader.getIndexFromSpikeChannelID.Length ? CurrentReadHeader.getIndexFromSpikeChannelID[b.ChannelID] : -1;
+                    sb.Append("spike\t" + b.ChannelID + "\t" + GetUnitName(b.Unit, false) + "\t" + (s >= 0 ? SpikeHeaderArray[s].Name : ""));
+                    values = spikeData;
+                    break;
+            }
+            if (printWaveformValues && values != null && numValues > 0)
+            {
+                sb.Append("\t(" + numValues + " values):");
+                for (int i = 0; i < numValues && i < values.Length; i++) sb.Append(" " + values[i]);
+            }
+            sb.Append("\n");
+            return true;
         }
 
         /// <summary>
@@ -380,29 +512,42 @@ namespace ClassLibraryShared
             return withPrefix ? "unit " + letter : letter;
         }
 
+        /// <summary>
+        /// Full scale of the spike channel at the electrode in volts (both signs): the quanta
+        /// times the channel's volts per quantum, so raw waveforms, a threshold in volts and a
+        /// line in quanta (over GetMaxQuanta) share one scale.
+        /// </summary>
         public double GetVoltageRangeAtElectrode(int chan)
         {
-            throw new NotImplementedException();
+            return GetMaxQuanta() * DataArray.SingleWireArray[chan].ElectrodeVoltsPerQuantum;
         }
 
+        /// <summary>
+        /// Number of quanta of a spike sample, 2^bits.
+        /// </summary>
         public int GetMaxQuanta()
         {
-            throw new NotImplementedException();
+            return 1 << CurrentReadHeader.BitsPerSpikeSample;
         }
 
         public int GetChannelIDfromIndex(int index)
         {
-            throw new NotImplementedException();
+            return SpikeHeaderArray[index].ChannelID;
         }
 
         public double GetPreSpikeDurationSeconds(int chan)
         {
-            throw new NotImplementedException();
+            return SpikeHeaderArray[chan].NumPointsPreThreshold / GetWaveformFrequency();
         }
 
         public double GetSpikeDurationSeconds(int chan)
         {
-            throw new NotImplementedException();
+            return SpikeHeaderArray[chan].NumPointsWaves / GetWaveformFrequency();
+        }
+
+        double GetWaveformFrequency()
+        {
+            return CurrentReadHeader.WaveformFreq > 0 ? CurrentReadHeader.WaveformFreq : CurrentReadHeader.ADFrequency;
         }
     }
 }
