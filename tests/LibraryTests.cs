@@ -73,7 +73,8 @@ namespace MiteVex.Tests
         {
             var tree = new TreeView();
             TreeNode spikes = tree.Nodes.Add("Spikes"), events = tree.Nodes.Add("Events"), lfp = tree.Nodes.Add("LFP");
-            TreeNode wire0 = spikes.Nodes.Add("sig001"), wire1 = spikes.Nodes.Add("sig002");
+            TreeNode wire0 = Node("sig001", 0, 0, false), wire1 = Node("sig002", 1, 0, false);
+            spikes.Nodes.AddRange(new[] { wire0, wire1 });
             wire0.Nodes.AddRange(new[] { Node("sig001 unsorted", 0, 0, true), Node("sig001a", 0, 1, true), Node("sig001b", 0, 2, false) });
             wire1.Nodes.AddRange(new[] { Node("sig002 unsorted", 1, 0, true), Node("sig002a", 1, 1, false) });
             events.Nodes.AddRange(new[] { Node("Event001", 0, 0, false), Node("Strobed", 1, 0, true) });
