@@ -20,6 +20,7 @@ namespace MiteVex.Tests
         public readonly List<string> Messages = new List<string>();
         public readonly List<Type> FormsSeen = new List<Type>();
         bool pending;
+        readonly HashSet<Form> answered = new HashSet<Form>();
         readonly DateTime deadline = DateTime.Now.AddMinutes(1);
 
         public DialogDriver()
@@ -39,8 +40,10 @@ namespace MiteVex.Tests
         /// <summary>Records the next message box's text and closes it.</summary>
         public DialogDriver OnMessage()
         {
-            steps.Enqueue(new KeyValuePair<Func<Form, bool>, Action<Form>>(f => MessageText(f) != null, f =>
+            // A box still closing is not the next one.
+            steps.Enqueue(new KeyValuePair<Func<Form, bool>, Action<Form>>(f => MessageText(f) != null && !answered.Contains(f), f =>
             {
+                answered.Add(f);
                 Messages.Add(MessageText(f));
                 f.Close();
             }));
