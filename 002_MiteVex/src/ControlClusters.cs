@@ -208,7 +208,7 @@ namespace MiteVex
             }
             // With "Use time range" checked, only spikes in the selected file region are
             // revalidated. A null range covers the whole channel.
-            gridArrayRef.GridInfo.PlxRef.ReclassifyAndUpdateHeaderCounts(EventAggregator.CurrentlySelectedChannelIndex, (short)0, EventAggregator.UpdateType.Validate, checkBoxShowInRange.Checked ? EventAggregator.SelectedFileRegionTrackBarRange : null);
+            gridArrayRef.GridInfo.PlxRef.ReclassifyAndUpdateHeaderCounts(EventAggregator.CurrentlySelectedChannelIndex, (short)0, EventAggregator.UpdateType.Revalidate, checkBoxShowInRange.Checked ? EventAggregator.SelectedFileRegionTrackBarRange : null);
             EventAggregator.TriggerRefreshVisiblePlots();
         }
         private void buttonResetMagnification_Click(object sender, EventArgs e)
@@ -309,7 +309,7 @@ namespace MiteVex
             EphysDataArray.TrodeGroupID tID = new EphysDataArray.TrodeGroupID(channel);
             // Spikes are unsorted before PCA is recalculated and the plots refreshed, so both see
             // the new classification.
-            gridArrayRef.GridInfo.PlxRef.ReclassifyAndUpdateHeaderCounts(tID, (short)0, EventAggregator.UpdateType.UnsortAll, null);
+            gridArrayRef.GridInfo.PlxRef.ReclassifyAndUpdateHeaderCounts(tID, (short)0, EventAggregator.UpdateType.DeleteChannel, null);
             EventAggregator.TriggerRecalculatePCA(tID);
             EventAggregator.TriggerRefreshVisiblePlots();
         }
@@ -361,7 +361,7 @@ namespace MiteVex
             }
             EphysDataArray.TrodeGroupID tID = new EphysDataArray.TrodeGroupID(gridArrayRef.GridInfo.FocusedPanelIndex);
             // The unit index is narrowed to short for ReclassifyAndUpdateHeaderCounts.
-            gridArrayRef.GridInfo.PlxRef.ReclassifyAndUpdateHeaderCounts(tID, (short)selectedUnit, EventAggregator.UpdateType.UnsortUnit, null);
+            gridArrayRef.GridInfo.PlxRef.ReclassifyAndUpdateHeaderCounts(tID, (short)selectedUnit, EventAggregator.UpdateType.DeleteUnit, null);
             EventAggregator.TriggerRefreshVisiblePlots();
         }
         #endregion UI selection triggered methods

@@ -71,16 +71,16 @@ namespace MiteVex
             // the dictionary follow the user's mode, not the file.
             switch (EventAggregator.TrodalDetectMode)
             {
-                case EventAggregator.TrodalDetectModeEnum.SingleWire:
+                case EventAggregator.TrodalDetectModeEnum.ForceSingle:
                     plx.CurrentReadHeader.Trodalness = (byte)TrodalModeFunctions.Trodalness.Single;
                     break;
-                case EventAggregator.TrodalDetectModeEnum.StereotrodeMode:
+                case EventAggregator.TrodalDetectModeEnum.ForceStereotrode:
                     plx.CurrentReadHeader.Trodalness = (byte)TrodalModeFunctions.Trodalness.Stereotrode;
                     break;
-                case EventAggregator.TrodalDetectModeEnum.TetrodeMode:
+                case EventAggregator.TrodalDetectModeEnum.ForceTetrode:
                     plx.CurrentReadHeader.Trodalness = (byte)TrodalModeFunctions.Trodalness.Tetrode;
                     break;
-                case EventAggregator.TrodalDetectModeEnum.AutoDetect:
+                case EventAggregator.TrodalDetectModeEnum.Auto:
                     break;
             }
             textBoxTrodalness.Text = plx.CurrentReadHeader.Trodalness.ToString();
@@ -295,7 +295,7 @@ namespace MiteVex
             if (!plx.DataArray.TrodeArray[groupIndex.TrodalGroupIndex].WireList[0].HaveStoredSpikeWaveforms)
             {
                 listBoxAvailableChannels.Enabled = false;
-                plx.ScanData(false, false, false, false, DataStructuresBase.ScanMode.Simple, null, groupIndex);
+                plx.ScanData(false, false, false, false, DataStructuresBase.ScanMode.StoreTrodalGroup, null, groupIndex);
                 listBoxAvailableChannels.Enabled = true;
             }
             // This is checked after the scan, so a group whose scan produced no spike panel keeps
@@ -373,17 +373,17 @@ namespace MiteVex
 
         private void buttonInvalidate_Click(object sender, EventArgs e)
         {
-            clusterPlotGridArray.SetupMode(EventAggregator.UpdateType.DiscardCluster);
+            clusterPlotGridArray.SetupMode(EventAggregator.UpdateType.Invalidate);
         }
 
         private void addPointsToThisUnitToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            clusterPlotGridArray.SetupMode(EventAggregator.UpdateType.AddPointsToCluster);
+            clusterPlotGridArray.SetupMode(EventAggregator.UpdateType.Add);
         }
 
         private void removePointsFromThisUnitToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            clusterPlotGridArray.SetupMode(EventAggregator.UpdateType.RemovePointsFromCluster);
+            clusterPlotGridArray.SetupMode(EventAggregator.UpdateType.Remove);
         }
 
         private void deleteThisUnitToolStripMenuItem_Click(object sender, EventArgs e)

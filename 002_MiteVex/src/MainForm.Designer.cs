@@ -32,6 +32,10 @@ namespace MiteVex
         private System.Windows.Forms.TabControl tabControlViews;
         private System.Windows.Forms.TabPage tabPageHeader;
         private System.Windows.Forms.TabPage tabPageData;
+        private System.Windows.Forms.TabPage tabPageSpikeSorter;
+        private System.Windows.Forms.TabPage tabPageCrossCorrelograms;
+        private ControlSpikeSorter controlSpikeSorter1;
+        private ControlCrossCorrelograms controlCrossCorrelograms1;
         private System.Windows.Forms.RichTextBox richTextBoxHeader;
         private System.Windows.Forms.RichTextBox richTextBoxData;
         private System.Windows.Forms.FlowLayoutPanel flowLayoutPanelData;
@@ -87,6 +91,10 @@ namespace MiteVex
             this.tabControlViews = new System.Windows.Forms.TabControl();
             this.tabPageHeader = new System.Windows.Forms.TabPage();
             this.tabPageData = new System.Windows.Forms.TabPage();
+            this.tabPageSpikeSorter = new System.Windows.Forms.TabPage();
+            this.tabPageCrossCorrelograms = new System.Windows.Forms.TabPage();
+            this.controlSpikeSorter1 = new MiteVex.ControlSpikeSorter();
+            this.controlCrossCorrelograms1 = new MiteVex.ControlCrossCorrelograms();
             this.richTextBoxHeader = new System.Windows.Forms.RichTextBox();
             this.richTextBoxData = new System.Windows.Forms.RichTextBox();
             this.flowLayoutPanelData = new System.Windows.Forms.FlowLayoutPanel();
@@ -99,6 +107,8 @@ namespace MiteVex
             this.tabControlViews.SuspendLayout();
             this.tabPageHeader.SuspendLayout();
             this.tabPageData.SuspendLayout();
+            this.tabPageSpikeSorter.SuspendLayout();
+            this.tabPageCrossCorrelograms.SuspendLayout();
             this.flowLayoutPanelData.SuspendLayout();
             this.SuspendLayout();
             // 
@@ -223,6 +233,8 @@ namespace MiteVex
             // 
             this.tabControlViews.Controls.Add(this.tabPageHeader);
             this.tabControlViews.Controls.Add(this.tabPageData);
+            this.tabControlViews.Controls.Add(this.tabPageSpikeSorter);
+            this.tabControlViews.Controls.Add(this.tabPageCrossCorrelograms);
             this.tabControlViews.Dock = System.Windows.Forms.DockStyle.Fill;
             this.tabControlViews.Name = "tabControlViews";
             this.tabControlViews.SelectedIndex = 0;
@@ -273,6 +285,24 @@ namespace MiteVex
             this.checkBoxInvalidatedUnits.Name = "checkBoxInvalidatedUnits";
             this.checkBoxInvalidatedUnits.Text = "Invalidated units";
             // 
+            // tabPageSpikeSorter
+            // 
+            this.tabPageSpikeSorter.Controls.Add(this.controlSpikeSorter1);
+            this.tabPageSpikeSorter.Name = "tabPageSpikeSorter";
+            this.tabPageSpikeSorter.Text = "Spike sorter";
+            this.tabPageSpikeSorter.UseVisualStyleBackColor = true;
+            this.controlSpikeSorter1.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.controlSpikeSorter1.Name = "controlSpikeSorter1";
+            // 
+            // tabPageCrossCorrelograms
+            // 
+            this.tabPageCrossCorrelograms.Controls.Add(this.controlCrossCorrelograms1);
+            this.tabPageCrossCorrelograms.Name = "tabPageCrossCorrelograms";
+            this.tabPageCrossCorrelograms.Text = "Cross-correlograms";
+            this.tabPageCrossCorrelograms.UseVisualStyleBackColor = true;
+            this.controlCrossCorrelograms1.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.controlCrossCorrelograms1.Name = "controlCrossCorrelograms1";
+            // 
             // MainForm
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
@@ -293,6 +323,8 @@ namespace MiteVex
             this.tabPageHeader.ResumeLayout(false);
             this.tabPageData.ResumeLayout(false);
             this.tabPageData.PerformLayout();
+            this.tabPageSpikeSorter.ResumeLayout(false);
+            this.tabPageCrossCorrelograms.ResumeLayout(false);
             this.flowLayoutPanelData.ResumeLayout(false);
             this.flowLayoutPanelData.PerformLayout();
             this.ResumeLayout(false);

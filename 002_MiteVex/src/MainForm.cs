@@ -47,13 +47,16 @@ namespace MiteVex
                     return false;
             }
             Cursor = Cursors.WaitCursor;
-            bool opened = plx.ReadDisplayAllHeaders(null, richTextBoxHeader, fileName, selectiveLoad);
+            bool opened = controlSpikeSorter1.Init(plx, richTextBoxHeader, fileName, selectiveLoad);
             Cursor = Cursors.Default;
             if (!opened)
             {
                 plx = null;
                 return false;
             }
+            controlCrossCorrelograms1.Init(plx);
+            // The new panels' tooltips follow Options > Tooltips.
+            EventAggregator.OnChangedEnabledToolTip(toolTipsToolStripMenuItem.Checked);
             Text = "MiteVex - " + Path.GetFileName(fileName);
             Preferences.MostRecentlyAccessedFolder = Path.GetDirectoryName(Path.GetFullPath(fileName));
             return true;
@@ -64,6 +67,7 @@ namespace MiteVex
             if (plx == null)
                 return;
             EventAggregator.OnClosedFile();
+            controlSpikeSorter1.CloseFile();
             plx.CloseFile();
             plx = null;
             richTextBoxHeader.Clear();

@@ -584,9 +584,9 @@ namespace MiteVex
 				}
 
 				// Start spike sorting mode
-				if (mouseStatusUpdateType == UpdateType.OptimumKs || mouseStatusUpdateType == UpdateType.Noise || mouseStatusUpdateType == UpdateType.Pca2)
+				if (mouseStatusUpdateType == UpdateType.Add || mouseStatusUpdateType == UpdateType.Remove || mouseStatusUpdateType == UpdateType.Invalidate)
 				{
-					mouseStatusWaveIdentificationMethod = WaveformIdentificationMethod.Group;
+					mouseStatusWaveIdentificationMethod = WaveformIdentificationMethod.Region;
 					mouseDownLocation = new Point(e.X, e.Y);
 					((SortInformationGeneric)SortInfo).DeleteAllSortPolygons();
 					double rawRange = 65536;
@@ -646,7 +646,7 @@ namespace MiteVex
 			latestCursorX = e.X;
 			latestCursorY = e.Y;
 
-			if (mouseStatusUpdateType != UpdateType.NONE && !isDefiningPolygon)
+			if (mouseStatusUpdateType != UpdateType.None && !isDefiningPolygon)
 			{
 				// cursor should be crossed arrows
 				Cursor = Cursors.Cross;
@@ -729,7 +729,7 @@ namespace MiteVex
 			// With a sort mode active, releasing any button closes the polygon and reclassifies
 			// the spikes into the selected unit when a unit is chosen. The polygon is then removed
 			// and the mode resets to NONE.
-			if (mouseStatusUpdateType != UpdateType.NONE)
+			if (mouseStatusUpdateType != UpdateType.None)
 			{
 				((SortInformationGeneric)SortInfo).FinishSortPolygon();
 				isDefiningPolygon = false;
@@ -753,8 +753,8 @@ namespace MiteVex
 				{
 					((SortInformationGeneric)SortInfo).DeleteAllSortPolygons();
 				}
-				mouseStatusUpdateType = UpdateType.NONE;
-				mouseStatusWaveIdentificationMethod = WaveformIdentificationMethod.NONE;
+				mouseStatusUpdateType = UpdateType.None;
+				mouseStatusWaveIdentificationMethod = WaveformIdentificationMethod.None;
 				Cursor = Cursors.Arrow;
 				controlObject.RefreshSortingButtons(new TrodeGroupID(ChannelIndex), selectedInterspikePanel);
 			}

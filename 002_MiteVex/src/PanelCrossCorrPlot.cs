@@ -163,7 +163,7 @@ namespace MiteVex {
           // Get some details about this histogram bin, including its tallest bin
           double tallestBinStart;
           int tallestBinIndex;
-          int tallestBinCount = h.GetCountFromMillisecond(clickedXmilliseconds, out tallestBinStart, out tallestBinIndex);
+          int tallestBinCount = h.GetCountFromMillisecond(clickedXmilliseconds, out tallestBinStart, out tallestBinIndex, HistogramMode.LeftJustify);
           double tallestBinEnd = tallestBinStart + h.BinWidthMilliseconds;
 
           // Get the y of the tallest bin

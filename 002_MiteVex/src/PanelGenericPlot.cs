@@ -457,7 +457,7 @@ namespace MiteVex {
 					// The count and the y position both come from the histogram indexed by
 					// SubpanelIndex, while DrawHistograms indexes by ChannelIndex, so the two
 					// indexes must refer to the same unit.
-					int count = ((Histogram)isiHistos[SubpanelIndex]).GetCountFromMillisecond(ms, out improvedMS, out improvedBin, HistogramMode.NearestBin);
+					int count = ((Histogram)isiHistos[SubpanelIndex]).GetCountFromMillisecond(ms, out improvedMS, out improvedBin, HistogramMode.LeftJustify);
 
 					int isiYpos = GetYcoordFromBin(isiHistos[SubpanelIndex], improvedBin);
 					// The bin tooltip turns on only while the cursor is within 30 px vertically of

@@ -377,11 +377,11 @@ namespace MiteVex
 
             // In these sort modes a left press starts a reclassification line at the click point;
             // a threshold or cursor grab can begin on the same press.
-            if ((EventAggregator.mouseStatusUpdateType == EventAggregator.UpdateType.SYNC) ||
-                (EventAggregator.mouseStatusUpdateType == EventAggregator.UpdateType.SINGLE) ||
-                (EventAggregator.mouseStatusUpdateType == EventAggregator.UpdateType.PCA_CLUSTERING))
+            if ((EventAggregator.mouseStatusUpdateType == EventAggregator.UpdateType.Add) ||
+                (EventAggregator.mouseStatusUpdateType == EventAggregator.UpdateType.Remove) ||
+                (EventAggregator.mouseStatusUpdateType == EventAggregator.UpdateType.Invalidate))
             {
-                EventAggregator.mouseStatusWaveIdentificationMethod = EventAggregator.WaveformIdentificationMethod.INTERSECTION_WAVE_DECISION;
+                EventAggregator.mouseStatusWaveIdentificationMethod = EventAggregator.WaveformIdentificationMethod.Intersect;
                 isDrawingIntersectionLine = true;
                 SortInfo.IntersectionSegment = new SortInformationGeneric.WaveInvalidationSegment();
 
@@ -409,9 +409,9 @@ namespace MiteVex
 
         private bool SortUpdatePending()
         {
-            return (EventAggregator.mouseStatusUpdateType == EventAggregator.UpdateType.SYNC) ||
-            (EventAggregator.mouseStatusUpdateType == EventAggregator.UpdateType.SINGLE) ||
-            (EventAggregator.mouseStatusUpdateType == EventAggregator.UpdateType.PCA_CLUSTERING);
+            return (EventAggregator.mouseStatusUpdateType == EventAggregator.UpdateType.Add) ||
+            (EventAggregator.mouseStatusUpdateType == EventAggregator.UpdateType.Remove) ||
+            (EventAggregator.mouseStatusUpdateType == EventAggregator.UpdateType.Invalidate);
         }
 
         private void PanelSpikePlot_MouseMove(object sender, MouseEventArgs e)
@@ -500,7 +500,7 @@ namespace MiteVex
                 }
                 InvalidateEraseRedraw();
             }
-            else if (IsNearVoltageThreshold(SortInfo, e.Y) && (EventAggregator.mouseStatusUpdateType != EventAggregator.UpdateType.SYNC))
+            else if (IsNearVoltageThreshold(SortInfo, e.Y) && (EventAggregator.mouseStatusUpdateType != EventAggregator.UpdateType.Add))
             {
                 Cursor = Cursors.HSplit;
 
@@ -557,8 +557,8 @@ namespace MiteVex
                 EventAggregator.TriggerRefreshVisiblePlots();
 
                 // The sort mode is reset so each armed mode covers exactly one drawn line.
-                EventAggregator.mouseStatusUpdateType = EventAggregator.UpdateType.NONE;
-                EventAggregator.mouseStatusWaveIdentificationMethod = EventAggregator.WaveformIdentificationMethod.OFF;
+                EventAggregator.mouseStatusUpdateType = EventAggregator.UpdateType.None;
+                EventAggregator.mouseStatusWaveIdentificationMethod = EventAggregator.WaveformIdentificationMethod.None;
             }
 
             // Moving a time cursor changes the features used for clustering, so the clusters are
@@ -598,7 +598,7 @@ namespace MiteVex
             if (isDrawingIntersectionLine)
             {
                 isDrawingIntersectionLine = false;
-                EventAggregator.mouseStatusUpdateType = EventAggregator.UpdateType.NONE;
+                EventAggregator.mouseStatusUpdateType = EventAggregator.UpdateType.None;
             }
 
             toolTip.Hide(this);
