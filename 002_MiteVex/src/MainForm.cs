@@ -115,6 +115,18 @@ namespace MiteVex
             Close();
         }
 
+        private void undoToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            if (plx != null && plx.UndoRedo.Undo(ref plx.DataArray))
+                EventAggregator.TriggerRefreshVisiblePlots();
+        }
+
+        private void redoToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            if (plx != null && plx.UndoRedo.Redo(ref plx.DataArray))
+                EventAggregator.TriggerRefreshVisiblePlots();
+        }
+
         private void buttonListData_Click(object sender, EventArgs e)
         {
             if (plx == null)
