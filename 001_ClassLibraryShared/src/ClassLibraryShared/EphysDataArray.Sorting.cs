@@ -25,7 +25,7 @@ namespace ClassLibraryShared
         /// </summary>
         public const int PCA_FIT_SUBSET = 2000;
         const int PCA_ITERATIONS = 200;
-        // TEMP until the model's constructor keeps its header.
+        // The file header the array was built from: sample rate, waveform lengths, count tables.
         internal DataStructuresBase.FileHeader fileHeader;
 
         /// <summary>
