@@ -25,7 +25,10 @@ namespace ClassLibraryShared
         /// </summary>
         public const int PCA_FIT_SUBSET = 2000;
         const int PCA_ITERATIONS = 200;
-        // TEMP until the model's constructor keeps its header.
+        /// <summary>
+        /// The header the array was made from (sample rate, pre-threshold length, recording length,
+        /// count tables), for sorting.
+        /// </summary>
         internal DataStructuresBase.FileHeader fileHeader;
 
         /// <summary>
@@ -265,7 +268,6 @@ namespace ClassLibraryShared
             internal void FillHistograms()
             {
                 SpikeChannel first = WireList[0];
-                if (first.ChannelRasterData == null) first.ChannelRasterData = new RasterData();
                 RasterData rd = first.ChannelRasterData;
                 rd.ClearAllHistograms();
                 double msPerTick = 1000.0 / SortHeader.ADFrequency;

@@ -217,6 +217,7 @@ namespace ClassLibraryShared
         public EphysDataArray(DataStructuresBase.FileHeader fh)
         {
             Trodalness = Math.Max((byte)1, fh.Trodalness);
+            fileHeader = fh;
         }
 
         /// <summary>
