@@ -13,6 +13,13 @@ namespace MiteVex
             {
                 components.Dispose();
             }
+            // A disposed view no longer answers the events of later files.
+            ClassLibraryShared.EventAggregator.LoadedPlxFile -= EventAggregator_LoadedPlxFile;
+            ClassLibraryShared.EventAggregator.ClosedFile -= EventAggregator_ClosedFile;
+            ClassLibraryShared.EventAggregator.RecalculatePCA -= EventAggregator_RecalculatePCA;
+            ClassLibraryShared.EventAggregator.RecalculateClustersKeepPreviousPCA -= RecalculateAllPlotsKeepPreviousPCA;
+            ClassLibraryShared.EventAggregator.AddedNewChannels -= ReInit;
+            ClassLibraryShared.EventAggregator.ChooseNewSelectedChannel -= EventAggregator_ChooseNewSelectedChannel;
             base.Dispose(disposing);
         }
 

@@ -184,6 +184,7 @@ namespace MiteVex
         {
             EventAggregator.RefreshVisiblePlotPanels -= RefreshVisiblePlotPanels;
             EventAggregator.ChangedTrackbarSelection -= UpdateSelectedRange;
+            EventAggregator.ChangedSelectedChannel -= ChooseFocus;
             base.Dispose(disposing);
         }
     }
