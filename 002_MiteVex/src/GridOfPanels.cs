@@ -30,6 +30,9 @@ namespace MiteVex
             GridInfo.SingleGroupDisplay = singleGroupDisplay;
             GridInfo.GridOfPanelsRef = this;
             Dock = DockStyle.Fill;
+            // The panels create their windows when constructed; with the grid's window already
+            // there, each one is placed in it (under Mono a hidden one is not moved there later).
+            CreateHandle();
             CreatePanels(numPanels);
 
             EventAggregator.RefreshVisiblePlotPanels += RefreshVisiblePlotPanels;
@@ -83,23 +86,26 @@ namespace MiteVex
             int focusedGroup = panelArray.Length > 0 ? panelArray[GridInfo.FocusedPanelIndex].TrodalIndex : 0;
             foreach (T panel in panelArray)
             {
-                bool show = !GridInfo.SingleGroupDisplay || panel.TrodalIndex == focusedGroup;
-                panel.Visible = show;
-                if (show)
+                if (!GridInfo.SingleGroupDisplay || panel.TrodalIndex == focusedGroup)
                 {
                     shown.Add(panel);
                 }
+                else
+                {
+                    panel.Visible = false;
+                }
             }
-            if (shown.Count == 0)
+            // A panel is given its place before it is shown (a window can't have zero size).
+            if (shown.Count > 0 && Width > 0 && Height > 0)
             {
-                return;
-            }
-            int rows = layoutStyle == LayoutStyle.ConstrainRows ? Math.Min(layoutRows, shown.Count) : (int)Math.Ceiling(Math.Sqrt(shown.Count));
-            int columns = (shown.Count + rows - 1) / rows;
-            for (int i = 0; i < shown.Count; i++)
-            {
-                int row = i / columns, column = i % columns;
-                shown[i].Bounds = Rectangle.FromLTRB(column * Width / columns, row * Height / rows, (column + 1) * Width / columns, (row + 1) * Height / rows);
+                int rows = layoutStyle == LayoutStyle.ConstrainRows ? Math.Min(layoutRows, shown.Count) : (int)Math.Ceiling(Math.Sqrt(shown.Count));
+                int columns = (shown.Count + rows - 1) / rows;
+                for (int i = 0; i < shown.Count; i++)
+                {
+                    int row = i / columns, column = i % columns;
+                    shown[i].Bounds = Rectangle.FromLTRB(column * Width / columns, row * Height / rows, (column + 1) * Width / columns, (row + 1) * Height / rows);
+                    shown[i].Visible = true;
+                }
             }
         }
 
