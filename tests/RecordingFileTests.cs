@@ -112,7 +112,7 @@ namespace MiteVex.Tests
             string plxPath = w.WritePlx(), csvAsPlx = Path.ChangeExtension(w.WriteCsv(), ".plx");
             File.Move(Path.ChangeExtension(csvAsPlx, ".csv"), csvAsPlx);
             using (var f = File.OpenWrite(plxPath)) f.SetLength(f.Length - 10);
-            var driver = new DialogDriver().OnMessage().OnMessage();
+            var driver = new DialogDriver().OnMessage().OnMessage().OnMessage();
             WithMainWindow(form =>
             {
                 Assert.False(form.OpenFile(csvAsPlx, new FileBase.SelectiveLoadParameters()));
@@ -120,8 +120,8 @@ namespace MiteVex.Tests
                 Assert.Equal(8, plx.DataArray.SingleWireArray[1].Spikes.Length);
                 Assert.Single(plx.DataArray.ContinuousChanArray[0].blockArray);
             }, driver);
-            Assert.StartsWith("Header has invalid number of spike channels", driver.Messages[0]);
-            Assert.StartsWith("File appears to be truncated", driver.Messages[1]);
+            Assert.EndsWith("While reading PLX file header.", driver.Messages[1]);
+            Assert.StartsWith("File appears to be truncated", driver.Messages[2]);
         }
 
         [Fact]
