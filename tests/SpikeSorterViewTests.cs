@@ -137,6 +137,24 @@ namespace MiteVex.Tests
         }
 
         [Fact]
+        public void EditUndoAndRedo_StepThroughASortingChange()
+        {
+            WithOpenRecording(TwoUnitsAtAFixedLag(), (form, sorter) =>
+            {
+                sorter.listBoxAvailableChannels.SelectedIndex = 1;
+                var plx = DialogDriver.Get<DataStructuresBase>(form, "plx");
+                plx.ReclassifyAndUpdateHeaderCounts(new EphysDataArray.TrodeGroupID(0), 1, EventAggregator.UpdateType.DeleteUnit, null);
+                Func<int[]> counts = () => plx.DataArray.SingleWireArray[0].NumCountedSpikes.Take(3).ToArray();
+                Assert.Equal(new[] { 20, 0, 20 }, counts());
+
+                Menu(form, "undoToolStripMenuItem");
+                Assert.Equal(new[] { 0, 20, 20 }, counts());
+                Menu(form, "redoToolStripMenuItem");
+                Assert.Equal(new[] { 20, 0, 20 }, counts());
+            });
+        }
+
+        [Fact]
         public void HoveringACrossCorrelogramBar_ShowsItsCount()
         {
             WithOpenRecording(TwoUnitsAtAFixedLag(), (form, sorter) =>

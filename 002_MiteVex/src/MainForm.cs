@@ -69,6 +69,8 @@ namespace MiteVex
             EventAggregator.OnClosedFile();
             controlSpikeSorter1.CloseFile();
             plx.CloseFile();
+            EventAggregator.SetEnableUndoMenuItem(false);
+            EventAggregator.SetEnableRedoMenuItem(false);
             plx = null;
             richTextBoxHeader.Clear();
             richTextBoxData.Clear();
@@ -121,6 +123,18 @@ namespace MiteVex
                 return;
             plx.ScanData(true, checkBoxWaveformValues.Checked, checkBoxUnsortedUnits.Checked, checkBoxInvalidatedUnits.Checked,
                 DataStructuresBase.ScanMode.Simple, null);
+        }
+
+        private void undoToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            if (plx != null && plx.UndoRedo.Undo(ref plx.DataArray))
+                EventAggregator.TriggerRefreshVisiblePlots();
+        }
+
+        private void redoToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            if (plx != null && plx.UndoRedo.Redo(ref plx.DataArray))
+                EventAggregator.TriggerRefreshVisiblePlots();
         }
 
         private void trodalModeToolStripMenuItem_Click(object sender, EventArgs e)
