@@ -137,18 +137,6 @@ namespace MiteVex
                 DataStructuresBase.ScanMode.Simple, null);
         }
 
-        private void undoToolStripMenuItem_Click(object sender, EventArgs e)
-        {
-            if (plx != null && plx.UndoRedo.Undo(ref plx.DataArray))
-                EventAggregator.TriggerRefreshVisiblePlots();
-        }
-
-        private void redoToolStripMenuItem_Click(object sender, EventArgs e)
-        {
-            if (plx != null && plx.UndoRedo.Redo(ref plx.DataArray))
-                EventAggregator.TriggerRefreshVisiblePlots();
-        }
-
         private void trodalModeToolStripMenuItem_Click(object sender, EventArgs e)
         {
             SetTrodalMode((EventAggregator.TrodalDetectModeEnum)((ToolStripMenuItem)sender).Tag);
