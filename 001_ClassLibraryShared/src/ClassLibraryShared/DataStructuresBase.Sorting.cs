@@ -61,7 +61,6 @@ namespace ClassLibraryShared
             EventAggregator.WaveformIdentificationMethod method = EventAggregator.WaveformIdentificationMethod.None, int element = 0)
         {
             EphysDataArray.TrodalGroup tg = DataArray.TrodeArray[group.TrodalGroupIndex];
-            tg.SortHeader = CurrentReadHeader;
             UndoRedo.SaveUndo(group, DataArray);
             tg.Reclassify(unit, updateType, method, range, element);
         }

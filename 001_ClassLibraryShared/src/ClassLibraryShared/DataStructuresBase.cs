@@ -156,12 +156,7 @@ namespace ClassLibraryShared
                 bool changed = false;
                 foreach (EphysDataArray.SpikeChannel sc in dataArray.SingleWireArray)
                 {
-                    if (sc == null || sc.ChannelID < 0 || sc.ChannelID >= TSCounts.GetLength(0)) continue;
-                    for (int unit = 0; unit < TSCounts.GetLength(1); unit++)
-                    {
-                        changed |= SetCount(ref TSCounts[sc.ChannelID, unit], sc.NumCountedSpikes[unit]);
-                        changed |= SetCount(ref WFCounts[sc.ChannelID, unit], sc.NumCountedWaveforms[unit]);
-                    }
+                    changed |= UpdateSpikeCounts(sc);
                 }
                 var counts = dataArray.EventAndContinuousCounts;
                 for (int i = 0; i < dataArray.EventIDs.Length; i++)
@@ -175,6 +170,21 @@ namespace ClassLibraryShared
                     if (id >= 0 && id < ContinuousCounts.Length) changed |= SetCount(ref ContinuousCounts[id], (int)counts.NumContinuousSamples[i]);
                 }
                 if (changed && flagChanges) ChangedCountsFlag = true;
+            }
+
+            /// <summary>
+            /// Puts the channel's counts of units 0-4 into TSCounts/WFCounts; true if one changed.
+            /// </summary>
+            public bool UpdateSpikeCounts(EphysDataArray.SpikeChannel sc)
+            {
+                bool changed = false;
+                if (sc == null || sc.ChannelID < 0 || sc.ChannelID >= TSCounts.GetLength(0)) return false;
+                for (int unit = 0; unit < TSCounts.GetLength(1); unit++)
+                {
+                    changed |= SetCount(ref TSCounts[sc.ChannelID, unit], sc.NumCountedSpikes[unit]);
+                    changed |= SetCount(ref WFCounts[sc.ChannelID, unit], sc.NumCountedWaveforms[unit]);
+                }
+                return changed;
             }
 
             static bool SetCount(ref int headerCount, int scannedCount)

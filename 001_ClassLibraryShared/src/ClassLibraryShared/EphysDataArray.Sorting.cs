@@ -26,12 +26,6 @@ namespace ClassLibraryShared
         public const int PCA_FIT_SUBSET = 2000;
         const int PCA_ITERATIONS = 200;
         /// <summary>
-        /// The header the array was made from (sample rate, pre-threshold length, recording length,
-        /// count tables), for sorting.
-        /// </summary>
-        internal DataStructuresBase.FileHeader fileHeader;
-
-        /// <summary>
         /// Computes both features of every spike of the group (PCA fitted anew when asked, or when
         /// the group has none yet) and refills the group's interval and cross-correlation
         /// histograms. WaitRecalculateForm is shown meanwhile.
@@ -46,7 +40,6 @@ namespace ClassLibraryShared
             }
             try
             {
-                tg.SortHeader = fileHeader;
                 foreach (SpikeChannel sc in tg.WireList)
                 {
                     sc.SortType1 = sortType1;
@@ -56,7 +49,7 @@ namespace ClassLibraryShared
                 {
                     tg.FitPCA(useAllWaveformsPCA);
                 }
-                tg.ChannelSortInfo.CheckCursorBounds(fileHeader);
+                tg.ChannelSortInfo.CheckCursorBounds(tg.SortHeader);
                 SpikeChannel first = tg.WireList[0];
                 for (int i = 0; i < first.NumTotalReadSpikes; i++)
                 {
@@ -83,7 +76,7 @@ namespace ClassLibraryShared
         partial class TrodalGroup
         {
             /// <summary>
-            /// The file header the group was last sorted with: its sample rate, pre-threshold
+            /// The file header the group was made from (Init): its sample rate, pre-threshold
             /// length, recording length and count tables.
             /// </summary>
             internal DataStructuresBase.FileHeader SortHeader;
@@ -248,15 +241,9 @@ namespace ClassLibraryShared
 
             internal void UpdateHeaderCounts()
             {
-                if (SortHeader == null) return;
                 foreach (SpikeChannel sc in WireList)
                 {
-                    if (sc.ChannelID < 0 || sc.ChannelID >= SortHeader.TSCounts.GetLength(0)) continue;
-                    for (int u = 0; u < SortHeader.TSCounts.GetLength(1); u++)
-                    {
-                        SortHeader.TSCounts[sc.ChannelID, u] = sc.NumCountedSpikes[u];
-                        SortHeader.WFCounts[sc.ChannelID, u] = sc.NumCountedWaveforms[u];
-                    }
+                    SortHeader.UpdateSpikeCounts(sc);
                 }
             }
 

@@ -217,7 +217,6 @@ namespace ClassLibraryShared
         public EphysDataArray(DataStructuresBase.FileHeader fh)
         {
             Trodalness = Math.Max((byte)1, fh.Trodalness);
-            fileHeader = fh;
         }
 
         /// <summary>
@@ -266,7 +265,7 @@ namespace ClassLibraryShared
             {
                 var wires = new SpikeChannel[Math.Min(Trodalness, s.Length - g * Trodalness)];
                 Array.Copy(SingleWireArray, g * Trodalness, wires, 0, wires.Length);
-                TrodeArray[g] = new TrodalGroup(wires);
+                TrodeArray[g] = new TrodalGroup(wires) { SortHeader = fh };
             }
 
             EventTimestamps = new List<long>[e.Length];
