@@ -143,25 +143,6 @@ namespace MiteVex.Tests
         }
 
         [Fact]
-        public void ForcedStereotrodeMode_GroupsTheWires()
-        {
-            EventAggregator.TrodalDetectMode = EventAggregator.TrodalDetectModeEnum.ForceStereotrode;
-            try
-            {
-                WithMainWindow(form =>
-                {
-                    var data = Open(form, RecordingWriter.Sample().WriteCsv()).DataArray;
-                    Assert.Single(data.TrodeArray);
-                    Assert.Equal(data.SingleWireArray, data.TrodeArray[0].WireList);
-                });
-            }
-            finally
-            {
-                EventAggregator.TrodalDetectMode = EventAggregator.TrodalDetectModeEnum.Auto;
-            }
-        }
-
-        [Fact]
         public void DataListing_ListsTheChosenBlocks()
         {
             WithMainWindow(form =>

@@ -131,6 +131,10 @@ namespace MiteVex.Tests
             {
                 Assert.Equal(new[] { "Choose channel to analyze", "Stereotrode channel 1, (7 waveforms)", "Stereotrode channel 3, (7 waveforms)" },
                     sorter.listBoxAvailableChannels.Items.Cast<string>());
+                // Group g holds wires 2g and 2g + 1, the same objects as the single wires.
+                var data = DialogDriver.Get<DataStructuresBase>(form, "plx").DataArray;
+                Assert.Equal(2, data.TrodeArray.Length);
+                Assert.Equal(data.SingleWireArray.Skip(2), data.TrodeArray[1].WireList);
                 sorter.listBoxAvailableChannels.SelectedIndex = 2;
                 Assert.Equal(new[] { 2, 3 }, Grid<PanelSpikePlot>(sorter, "spikePlotGridArray").panelArray.Where(p => p.Visible).Select(p => p.ChannelIndex));
             }, EventAggregator.TrodalDetectModeEnum.ForceStereotrode);
