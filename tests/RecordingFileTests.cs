@@ -106,6 +106,43 @@ namespace MiteVex.Tests
         }
 
         [Fact]
+        public void DatWithTtlBitsAndCrcPackets_ReadsEveryPacket()
+        {
+            WithMainWindow(form =>
+            {
+                var plx = Open(form, RecordingWriter.WriteDat(2, 1000, 6, -1, null, true));
+                Assert.Equal(2, plx.CurrentReadHeader.NumContinuousChannels);
+                Assert.Equal(1000, plx.CurrentReadHeader.ADFrequency);
+                var blocks = plx.DataArray.ContinuousChanArray[1].blockArray;
+                Assert.Equal(6, blocks.Count);
+                Assert.Equal(Enumerable.Range(1250, 250).Select(s => RecordingWriter.DatSample(1, s)), blocks[5].RawQuantizedValues);
+            });
+        }
+
+        [Fact]
+        public void CsvReader_SkipsAnInformationLine_AndReadsAgainAfterAFailedOpenAndScan()
+        {
+            string path = RecordingWriter.Sample().WriteCsv();
+            var lines = File.ReadAllLines(path).ToList();
+            lines.Insert(lines.IndexOf("Data type,timestamp,channel ID,values") + 1, "Exported by,the lab,on request,of the user");
+            File.WriteAllLines(path, lines);
+            var data = new RichTextBox();
+            _ = data.Handle; // the reader writes to it through BeginInvoke
+            var csv = new DataFilesCSV(data);
+            using (var driver = new DialogDriver().OnMessage().OnMessage())
+            {
+                Assert.True(csv.ReadDisplayAllHeaders(null, new RichTextBox(), path, new FileBase.SelectiveLoadParameters()));
+                Assert.Equal(8, csv.DataArray.SingleWireArray[1].Spikes.Length);
+                Assert.False(csv.ReadDisplayAllHeaders(null, new RichTextBox(), path + ".gone", new FileBase.SelectiveLoadParameters()));
+                Assert.Equal(DataStructuresBase.ReasonForStop.UserQuit, csv.ScanData(false, false, false, false, DataStructuresBase.ScanMode.Simple, null));
+                Assert.True(csv.ReadDisplayAllHeaders(null, new RichTextBox(), path, new FileBase.SelectiveLoadParameters()));
+                Assert.Equal(RecordingWriter.Shape(1, 300), csv.DataArray.SingleWireArray[1].Spikes[2].RawWaveform);
+                Assert.True(driver.Done);
+                Assert.StartsWith("No data file", driver.Messages[1]);
+            }
+        }
+
+        [Fact]
         public void CutShortOrWrongFile_EndsInTheReadersMessage()
         {
             var w = RecordingWriter.Sample();
@@ -142,12 +179,15 @@ namespace MiteVex.Tests
             });
         }
 
-        [Fact]
-        public void DataListing_ListsTheChosenBlocks()
+        [Theory]
+        [InlineData(".plx")]
+        [InlineData(".csv")]
+        public void DataListing_ListsTheChosenBlocks(string ext)
         {
+            var w = RecordingWriter.Sample();
             WithMainWindow(form =>
             {
-                Open(form, RecordingWriter.Sample().WritePlx());
+                Open(form, ext == ".plx" ? w.WritePlx() : w.WriteCsv());
                 DialogDriver.Get<CheckBox>(form, "checkBoxWaveformValues").Checked = true;
                 DialogDriver.Get<CheckBox>(form, "checkBoxUnsortedUnits").Checked = false;
                 typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(DialogDriver.Get<Button>(form, "buttonListData"), new object[] { EventArgs.Empty });
@@ -155,7 +195,9 @@ namespace MiteVex.Tests
                 string[] lines = DialogDriver.Get<RichTextBox>(form, "richTextBoxData").Lines;
                 Assert.Equal("a a b b invalidated invalidated a a b b b b", string.Join(" ", lines.Where(l => l.Contains("\tspike\t")).Select(l => l.Split('\t')[5])));
                 Assert.Equal(2, lines.Count(l => l.Contains("\tevent\t7\t\tEvent007")));
-                Assert.Contains("3\t44000\t1.10000\tspike\t1\ta\tsig001\t(32 values): " + string.Join(" ", RecordingWriter.Shape(0)), lines);
+                string[] blocks = lines.Select(l => l.Substring(l.IndexOf('\t') + 1)).ToArray(); // without the index
+                Assert.Contains("44000\t1.10000\tspike\t1\ta\tsig001\t(32 values): " + string.Join(" ", RecordingWriter.Shape(0)), blocks);
+                Assert.Contains("0\t0.00000\tcontinuous\t0\t\tAD000\t(10 values): -50 -40 -30 -20 -10 0 10 20 30 40", blocks);
             });
         }
     }

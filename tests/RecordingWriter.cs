@@ -188,9 +188,10 @@ namespace MiteVex.Tests
         /// <summary>
         /// A JAGA .dat (format 0) of the given channels (1, 2, 4, 8 or 16) in consecutive packets
         /// of the samples per channel the reader expects; the packet numbered skippedPacket is left
-        /// out, which makes a data gap (-1: none).
+        /// out, which makes a data gap (-1: none). With ttlAndCrc each packet has the TTL mode bit and
+        /// its TTL bytes, and a CRC packet follows it.
         /// </summary>
-        public static string WriteDat(int channels, int samplesPerSecond, int packets, int skippedPacket = -1, string path = null)
+        public static string WriteDat(int channels, int samplesPerSecond, int packets, int skippedPacket = -1, string path = null, bool ttlAndCrc = false)
         {
             path = path ?? TempPath(".dat");
             int n = DataJAGA_Dat.NSAMPLES_PER_CHAN_LUT[(ushort)channels];
@@ -201,7 +202,7 @@ namespace MiteVex.Tests
                     if (k == skippedPacket) continue;
                     long stamp = (long)k * n;
                     bw.Write(stamp / (double)samplesPerSecond);
-                    foreach (int v in new[] { 0, channels, 0x10, samplesPerSecond, (int)(stamp / samplesPerSecond), (int)(stamp % samplesPerSecond) })
+                    foreach (int v in new[] { 0, channels, ttlAndCrc ? 0x8010 : 0x10, samplesPerSecond, (int)(stamp / samplesPerSecond), (int)(stamp % samplesPerSecond) })
                         bw.Write((ushort)v);
                     for (long s = stamp; s < stamp + n; s++)
                         for (int ch = 0; ch < channels; ch++)
@@ -209,6 +210,12 @@ namespace MiteVex.Tests
                             short v = DatSample(ch, s);
                             bw.Write((byte)(v & 0xFF)); bw.Write((byte)(((v >> 8) & 0xFF) ^ 0x80));
                         }
+                    if (!ttlAndCrc) continue;
+                    bw.Write(new byte[n / 8 + 1]);
+                    bw.Write(stamp / (double)samplesPerSecond);
+                    foreach (int v in new[] { 0, 1, 0x4000, 0, 0, 0 }) // CRC period 1
+                        bw.Write((ushort)v);
+                    bw.Write(new byte[channels * n * 2]);
                 }
             }
             return path;

@@ -81,9 +81,20 @@ namespace ClassLibraryShared
                         for (short c = 0; c < CurrentReadHeader.NumContinuousChannels; c++)
                             if (!ReadContinuousChannelHeader(c))
                                 break;
+                // The data lines start where the header readers stopped. The reader reads ahead,
+                // so that place is found from the bytes of the text that remains. ScanData goes
+                // back to it.
+                long remainingBytes = 0;
+                char[] remainingText = new char[65536];
+                for (int n; (n = sr.Read(remainingText, 0, remainingText.Length)) > 0; )
+                    remainingBytes += sr.CurrentEncoding.GetByteCount(remainingText, 0, n);
+                dataStart = fs.Length - remainingBytes;
 
                 if (!DataArray.Init(selectiveLoad, CurrentReadHeader, SpikeHeaderArray, EventHeaderArray, ContinuousHeaderArray))
+                {
+                    CloseFile();
                     return false;
+                }
 
                 PrintAllHeaders(true, rtbHeaderText);
                 try
@@ -173,13 +184,15 @@ namespace ClassLibraryShared
             if (ReasonStopped != ReasonForStop.NotStopped)
                 return ReasonStopped;
             // The increment comes after PreScan so that an early PreScan stop leaves the count
-            // unchanged. From here on, the finally block decrements it.
+            // unchanged. From here on, the finally block decrements it; the early return below,
+            // outside the try, decrements it itself.
             entries++;
             bool printedInconsistentSpikeMessage = false;
             short[] WaveformFragment = new short[128];
             short[] ContinuousBlock = null;
             if (sr == null)
             {
+                entries--;
                 MessageBox.Show("No data file has been selected or opened");
                 return ReasonForStop.UserQuit;
             }
@@ -203,6 +216,8 @@ namespace ClassLibraryShared
                     if (printText)
                         rtbData.BeginInvoke(new Clear(rtbData.Clear));
                     StopReadFlag = false;
+                    sr.BaseStream.Position = dataStart; //go back to beginning of data
+                    sr.DiscardBufferedData();
 
                     if (printText)
                     {
@@ -260,12 +275,6 @@ namespace ClassLibraryShared
                                 MessageBox.Show("Error: data line " + csvLineNumber.ToString() + " needs at least 4 comma-separated items: \"" + line + "\"");
                                 break;
                             }
-                            // The ID and timestamp are parsed before the type is checked. A
-                            // leftover header line with a non-numeric third or second field
-                            // therefore throws, even though unknown types are tolerated below.
-                            if (!short.TryParse(s[2], out tmpReadDataBlockHeader.ChannelID)) { throw new Exception("Error: data line has unparseable ID \"" + s[2] + "\""); }
-                            if (!Int64.TryParse(s[1], out long longTimestamp)) { throw new Exception("Error: continuous channel header for channel " + tmpReadDataBlockHeader.ChannelID.ToString() + " has unparseable timestamp \"" + s[1] + "\""); }
-                            tmpReadDataBlockHeader.SetTimestamp(longTimestamp);
                             switch (s[0])
                             {
                                 // A spike line "Spike,1000,3,u,10,12,14" gives 7 fields, so its
@@ -286,6 +295,11 @@ namespace ClassLibraryShared
                                     }
                                     continue;
                             }
+                            // The ID and timestamp are parsed once the type is known, so an
+                            // informational line of an unknown type is skipped above.
+                            if (!short.TryParse(s[2], out tmpReadDataBlockHeader.ChannelID)) { throw new Exception("Error: data line has unparseable ID \"" + s[2] + "\""); }
+                            if (!Int64.TryParse(s[1], out long longTimestamp)) { throw new Exception("Error: continuous channel header for channel " + tmpReadDataBlockHeader.ChannelID.ToString() + " has unparseable timestamp \"" + s[1] + "\""); }
+                            tmpReadDataBlockHeader.SetTimestamp(longTimestamp);
                             // The end tick of a block is its timestamp plus one tick per sample,
                             // minus one. A 3-sample spike at 1000 ends at 1002. This assumes one
                             // tick per sample.
@@ -477,10 +491,9 @@ namespace ClassLibraryShared
                                     // The stream position is after this text line, not at its
                                     // data. It is kept as the block's file location.
                                     long blockFileLocation = sr.BaseStream.Position;
-                                    // There is no bounds check on channelID here. An ID outside
-                                    // the lookup table throws, and the outer catch ends the load
-                                    // as an error.
-                                    fileIndex = CurrentReadHeader.getIndexFromSlowChannelID[channelID];
+                                    // An ID outside the lookup table is treated as a channel not
+                                    // listed in the header.
+                                    fileIndex = channelID < 0 || channelID >= CurrentReadHeader.getIndexFromSlowChannelID.Length ? (short)-1 : CurrentReadHeader.getIndexFromSlowChannelID[channelID];
 
                                     if (fileIndex < 0 || fileIndex >= 1024)
                                     {
@@ -492,9 +505,7 @@ namespace ClassLibraryShared
                                     {
                                         short maxVoltage = short.MinValue;
                                         short minVoltage = short.MaxValue;
-                                        // Here print is always false, since nothing sets it in
-                                        // this branch. The printText term therefore does not add
-                                        // to the condition.
+                                        print = true;
                                         wantContinuousBlockSaved = (printText & print || (scanMode == ScanMode.StoreEverythingAllowedBySelectiveLoadParameters && !skipContinuousData));
                                         if (dataWords > 0)
                                         {

@@ -271,9 +271,10 @@ namespace ClassLibraryShared
                     ContinuousHeaderArray[i] = new PlxContinuousChannelHeader();
                     ReadContinuousChannelHeader(i);
                 }
-                // When DataArray.Init fails, the file is left open.
+                // When DataArray.Init fails, the file is closed.
                 if (!DataArray.Init(selectiveLoad, CurrentReadHeader, SpikeHeaderArray, EventHeaderArray, ContinuousHeaderArray))
                 {
+                    CloseFile();
                     return false;
                 }
 
@@ -745,9 +746,10 @@ namespace ClassLibraryShared
                                         // ReadContinuousChannelData can seek back later and read
                                         // this block on demand.
                                         long blockLocation = br.BaseStream.Position;
-                                        short j = CurrentReadHeader.getIndexFromSlowChannelID[tmpReadDataBlockHeader.ChannelID];
-                                        // Indices outside 0 to 1023 are treated as channels not
-                                        // listed in the header.
+                                        // Channel IDs outside the lookup table, and indices outside
+                                        // 0 to 1023, are treated as channels not listed in the
+                                        // header.
+                                        short j = tmpReadDataBlockHeader.ChannelID < 0 || tmpReadDataBlockHeader.ChannelID >= CurrentReadHeader.getIndexFromSlowChannelID.Length ? (short)-1 : CurrentReadHeader.getIndexFromSlowChannelID[tmpReadDataBlockHeader.ChannelID];
                                         if (j < 0 || j >= 1024)
                                         {
                                             if (!badChanId)
@@ -758,6 +760,7 @@ namespace ClassLibraryShared
                                         }
                                         else
                                         {
+                                            canPrintIt = true;
                                             DataArray.EventAndContinuousCounts.AddContinuousBlockCount(j, numWordsInWaveform);
                                             // The minimum starts at the largest short and the
                                             // maximum at the smallest, so the first sample sets
@@ -766,8 +769,7 @@ namespace ClassLibraryShared
                                             short minValue = Int16.MaxValue;
                                             short maxValue = Int16.MinValue;
                                             // Samples are kept in memory only when loading
-                                            // everything, or when printing an entry that was
-                                            // marked printable.
+                                            // everything, or when printing.
                                             canStoreIt = (printText && canPrintIt) || scanMode == ScanMode.StoreEverythingAllowedBySelectiveLoadParameters;
                                             if (numWordsInWaveform > 0)
                                             {

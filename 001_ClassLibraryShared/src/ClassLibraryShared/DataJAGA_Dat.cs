@@ -276,8 +276,9 @@ namespace ClassLibraryShared
             }
             /// <summary>
             /// Reads the first five packet headers to find the format, channel count and rate,
-            /// skipping each payload. It then rewinds to the start, so the data scan reads from
-            /// byte 0. The values kept are those of the fifth packet.
+            /// skipping each payload with its TTL bytes, and skips the CRC packets between them. It
+            /// then rewinds to the start, so the data scan reads from byte 0. The values kept are
+            /// those of the fifth data packet.
             /// </summary>
             public override bool ReadHeader(BinaryReader br)
             {
@@ -288,7 +289,7 @@ namespace ClassLibraryShared
 
                     while (true)
                     {
-
+                        int previousChannels = NumContinuousChannels, previousRate = ADFrequency;
                         br.ReadDouble();//timestamp
                         Comment = "";
                         Version = br.ReadByte();
@@ -309,13 +310,21 @@ namespace ClassLibraryShared
                         ADFrequency = (int)br.ReadInt16();
                         ChangedCountsFlag = false;
 
-                        dataGrams++;
+                        // A CRC packet's channel byte holds its CRC period. Its payload is the
+                        // size of the previous data packet's, as in ReadDataBlockHeader, so that
+                        // packet's values are kept and the CRC packet is not counted.
+                        if (tmpDataGram.IsCRCpacket)
+                        {
+                            NumContinuousChannels = previousChannels;
+                            ADFrequency = previousRate;
+                        }
+                        else
+                            dataGrams++;
                         if (dataGrams >= numRead)
                             break;
 
                         // These bytes skip elapsed seconds and sequence number. Format 2 adds the
-                        // diagnostic word. The TTL bytes and CRC packets are not skipped here, so
-                        // only the first packet header is read reliably.
+                        // diagnostic word.
                         br.ReadBytes(4);
                         if (Version == 2)
                         {
@@ -342,7 +351,10 @@ namespace ClassLibraryShared
                         }
 
                         br.ReadBytes((int)(NumContinuousChannels) * datagramNSamples * 2);
-
+                        // A data packet with the TTL mode bit carries one bit per sample after the
+                        // samples, as ScanData reads them.
+                        if (tmpDataGram.AcquiringTTL && !tmpDataGram.IsCRCpacket)
+                            br.ReadBytes(datagramNSamples / 8 + 1);
                     }
                     PreAmpGain = 1000;
                     SpikeMaxMagnitudeMV_singleSided = 0; SlowMaxMagnitudeMV_singleSided = 6250;
@@ -630,7 +642,7 @@ namespace ClassLibraryShared
                     bool inaccurateCountsLessThanZeroMessageDisplayed = false;
 
                     int numEntries = 0;
-                    Int64 endPreviousEntry = -1;
+                    Int64 endPreviousEntry = 0;
                     // A full-store scan drops earlier channel arrays so blocks are not appended
                     // twice.
                     if (scanMode == ScanMode.StoreEverythingAllowedBySelectiveLoadParameters)
@@ -683,13 +695,13 @@ namespace ClassLibraryShared
                                 stamp++;
                             }
                             // If this packet starts later than one past the end of the previous
-                            // one, the missing range is recorded as a DataGapStart/DataGapEnd
-                            // event pair and counted as lost samples.
-                            if (stamp > endPreviousEntry + 1)
+                            // one (endPreviousEntry), the missing range is recorded as a
+                            // DataGapStart/DataGapEnd event pair and counted as lost samples.
+                            if (stamp > endPreviousEntry)
                             {
                                 DataArray.EventAndContinuousCounts.NumCountedEvents[0]++;
                                 DataArray.EventAndContinuousCounts.NumCountedEvents[1]++;
-                                DataArray.StoreEventTimestamp(0, endPreviousEntry + 1);
+                                DataArray.StoreEventTimestamp(0, endPreviousEntry);
                                 DataArray.StoreEventTimestamp(1, stamp);
                                 lostSamples += (stamp - endPreviousEntry);
                             }

@@ -84,6 +84,7 @@ namespace ClassLibraryShared
 
         public bool OpenForReading(string filename, bool isText = false)
         {
+            CloseFile();
             br = null;
             sr = null;
             try
