@@ -116,9 +116,9 @@ namespace MiteVex.Tests
             return range;
         }
 
-        static string Units(DataStructuresBase plx)
+        static string Units(DataStructuresBase plx, int wire = 0)
         {
-            return new string(plx.DataArray.SingleWireArray[0].Spikes.Select(s => s.SortUnitID < 0 ? 'x' : (char)('0' + s.SortUnitID)).ToArray());
+            return new string(plx.DataArray.SingleWireArray[wire].Spikes.Select(s => s.SortUnitID < 0 ? 'x' : (char)('0' + s.SortUnitID)).ToArray());
         }
 
         static void AssertState(DataStructuresBase plx, string units)
@@ -182,6 +182,44 @@ namespace MiteVex.Tests
                 Assert.True(plx.UndoRedo.Redo(ref plx.DataArray));
                 AssertState(plx, states[i]);
             }
+        }
+
+        [Fact]
+        public void ASegmentAtTheLastSample_SortsTheSpikesThatCrossIt()
+        {
+            var plx = OpenShapes();
+            var segment = plx.DataArray.TrodeArray[0].ChannelSortInfo.IntersectionSegment = new SortInformationGeneric.WaveInvalidationSegment();
+            segment.EndPoints[0] = new SortInformationGeneric.WaveformPoint(31 - Pre, -100);
+            segment.EndPoints[1] = new SortInformationGeneric.WaveformPoint(31 - Pre, 100);
+            plx.ReclassifyAndUpdateHeaderCounts(Group, 1, Update.Add, null, Method.Intersect, 0);
+            AssertState(plx, new string('1', N));
+        }
+
+        [Fact]
+        public void UndoAndRedoOfTwoChannelsInTurn_RestoreEachChannel()
+        {
+            var r = new RecordingWriter();
+            r.SpikeChannels.AddRange(new[] { 1, 2 });
+            for (int i = 0; i < 4; i++)
+                for (int ch = 1; ch <= 2; ch++)
+                    r.Spike(ch, 40000 + 1000 * i, (short)(ch == 1 ? 1 : i % 2 + 1), RecordingWriter.Shape(0));
+            var plx = Open(r);
+            Func<string> both = () => Units(plx, 0) + " " + Units(plx, 1);
+            plx.ReclassifyAndUpdateHeaderCounts(new EphysDataArray.TrodeGroupID(0), 1, Update.DeleteUnit, null, Method.None, 0);
+            plx.ReclassifyAndUpdateHeaderCounts(new EphysDataArray.TrodeGroupID(1), 2, Update.DeleteUnit, null, Method.None, 0);
+            Assert.Equal("0000 1010", both());
+            foreach (string expected in new[] { "0000 1212", "1111 1212" })
+            {
+                Assert.True(plx.UndoRedo.Undo(ref plx.DataArray));
+                Assert.Equal(expected, both());
+            }
+            foreach (string expected in new[] { "0000 1212", "0000 1010" })
+            {
+                Assert.True(plx.UndoRedo.Redo(ref plx.DataArray));
+                Assert.Equal(expected, both());
+            }
+            Assert.True(plx.UndoRedo.Undo(ref plx.DataArray));
+            Assert.Equal("0000 1212", both());
         }
     }
 }

@@ -55,26 +55,30 @@ namespace ClassLibraryShared
                     return false;
                 }
 
-                //Set the bounds:
-                if (firstPointSample < 0) firstPointSample = 0;
-                // After clamping, the slope is computed from the clamped samples but the original
-                // voltages, so a clipped segment is treated as spanning only the visible part.
-                if (secondPointSample >= wave.Length) secondPointSample = wave.Length - 1;
+                //Set the bounds. A clipped end point moves along the segment, so the line keeps
+                //its slope over the visible part.
+                double slope = (secondPointVoltage - firstPointVoltage) / (secondPointSample - firstPointSample);
+                if (firstPointSample < 0) { firstPointVoltage -= firstPointSample * slope; firstPointSample = 0; }
+                if (secondPointSample >= wave.Length) { secondPointVoltage -= (secondPointSample - (wave.Length - 1)) * slope; secondPointSample = wave.Length - 1; }
 
                 int spikeDeltaX = secondPointSample - firstPointSample;
                 double spikeDeltaY = secondPointVoltage - firstPointVoltage;
 
                 // A vertical segment becomes a one-sample step so the loop below runs once and the
-                // later multiply by spikeDeltaX is not by zero.
+                // later multiply by spikeDeltaX is not by zero. At the last sample the step goes
+                // back one sample instead.
                 if (secondPointSample == firstPointSample)
                 {
-                    secondPointSample = firstPointSample + 1;
+                    if (secondPointSample == wave.Length - 1)
+                        firstPointSample--;
+                    else
+                        secondPointSample = firstPointSample + 1;
                     spikeDeltaX = 1;
                 }
                 // Each term is scaled by spikeDeltaX so the line test needs no division. A sign
                 // change or zero between samples i and i+1 means the wave touched or crossed the
                 // line. wave[i + 1] is in range because secondPointSample is at most wave.Length -
-                // 1, unless the one-sample step pushed it to wave.Length.
+                // 1.
                 for (int i = firstPointSample; i < secondPointSample; i++)
                 {
                     //Positive result if on the same side.  
@@ -386,16 +390,16 @@ namespace ClassLibraryShared
 
 
         /// <summary>
-        /// Fails once the maximum number of finished polygons is reached. Any polygon still open is
-        /// closed as it is, with no centroid computed, before the new one starts.
+        /// Any polygon still open is closed as it is, with no centroid computed. Then it fails
+        /// once the maximum number of finished polygons is reached.
         /// </summary>
         public bool StartSortPolygon(double sortParam1, double sortParam2, bool automaticallyStartSecondPoint)
         {
-            if (NumValidSortPolygons >= SharedConstants.MAX_SPIKE_SORT_CATEGORIES) return false;
             if (SortPolygonList.Count>0)
             {
                 SortPolygonList[SortPolygonList.Count - 1].IsClosed = true;
             }
+            if (NumValidSortPolygons >= SharedConstants.MAX_SPIKE_SORT_CATEGORIES) return false;
             SortPolygonList.Add(new Polygon(sortParam1, sortParam2));
 
             //Automatically start a new vertex at this point so that if the user moves the mouse,

@@ -7,8 +7,9 @@ namespace ClassLibraryShared
 {
     /// <summary>
     /// Keeps bounded undo and redo stacks of full copies of one electrode group each, keyed by the
-    /// group's ID. cachedCurrentState holds the snapshot most recently restored. The next undo or
-    /// redo can push that snapshot instead of copying the live group again.
+    /// group's ID. cachedCurrentState holds the snapshot most recently restored, of the group at
+    /// cachedGroupIndex. The next undo or redo of that group can push that snapshot instead of
+    /// copying the live group again.
     /// </summary>
     public class UndoRedoInfo
     {
@@ -19,6 +20,7 @@ namespace ClassLibraryShared
         private LimitedStack<KeyValuePair<TrodeGroupID, EphysDataArray.TrodalGroup>> undoStack;
         private LimitedStack<KeyValuePair<TrodeGroupID, EphysDataArray.TrodalGroup>> redoStack;
         private TrodalGroup cachedCurrentState = null;
+        private int cachedGroupIndex = -1;
 
         public UndoRedoInfo ()
         {
@@ -95,7 +97,7 @@ namespace ClassLibraryShared
             }
 
             // save the current state for redo, if we have it
-            if (cachedCurrentState != null)
+            if (cachedCurrentState != null && cachedGroupIndex == groupID.TrodalGroupIndex)
                 redoStack.Push(new KeyValuePair<TrodeGroupID, TrodalGroup>(groupID, cachedCurrentState));
             // otherwise, we must copy the current state
             else
@@ -111,6 +113,7 @@ namespace ClassLibraryShared
             // SaveUndo first, which clears the cache; otherwise a later undo or redo would push a
             // stale state.
             cachedCurrentState = item.Value;
+            cachedGroupIndex = groupID.TrodalGroupIndex;
 
             // Select the restored group so the view shows what changed.
             EventAggregator.OnChooseNewSelectedChannel(groupID.TrodalGroupIndex);
@@ -130,8 +133,8 @@ namespace ClassLibraryShared
             }
 
             // Only Undo fills the redo stack, and Undo always sets cachedCurrentState. So when
-            // this stack is non-empty, the current state comes from the cache rather than a fresh
-            // copy.
+            // this stack is non-empty and the cache is of this group, the current state comes
+            // from the cache rather than a fresh copy.
             KeyValuePair<TrodeGroupID, TrodalGroup> item = redoStack.Pop();
             TrodeGroupID groupID = item.Key;
             if (groupID.TrodalGroupIndex >= dataArray.TrodeArray.Length)
@@ -140,13 +143,16 @@ namespace ClassLibraryShared
             }
 
             // save the cached current state for undo
-            if (cachedCurrentState != null)
+            if (cachedCurrentState != null && cachedGroupIndex == groupID.TrodalGroupIndex)
                 undoStack.Push(new KeyValuePair<TrodeGroupID, TrodalGroup>(groupID, cachedCurrentState));
+            else
+                undoStack.Push(new KeyValuePair<TrodeGroupID, TrodalGroup>(groupID, new TrodalGroup(dataArray.TrodeArray[groupID.TrodalGroupIndex])));
 
             // overwrite the current group with the stored data
             dataArray.TrodeArray[groupID.TrodalGroupIndex].CopyDataFrom(item.Value);
             dataArray.TrodeArray[groupID.TrodalGroupIndex].Reclassify(0, EventAggregator.UpdateType.None, EventAggregator.WaveformIdentificationMethod.None, null, 0); // recalculate any undo information because we just overwrote that, it will be invalid
             cachedCurrentState = item.Value;
+            cachedGroupIndex = groupID.TrodalGroupIndex;
 
             EventAggregator.OnChooseNewSelectedChannel(groupID.TrodalGroupIndex);
 
