@@ -136,9 +136,12 @@ namespace ClassLibraryShared
         // inverse of remove for plot - used during oscilloscope coordinate changes, or other times when we need to re-plot things
         public void RestoreUnplottedStatus()
         {
-            // Same effect as MarkAllItemsUnplotted, but without the lock.
-            numUnplottedElements = numElements;
-            oldestUnplottedPtr = oldestPtr;
+            // Same effect as MarkAllItemsUnplotted.
+            lock (this)
+            {
+                numUnplottedElements = numElements;
+                oldestUnplottedPtr = oldestPtr;
+            }
         }
 
         // remove from buffer, but also give us a fake electrode voltage so we can test 
@@ -151,6 +154,13 @@ namespace ClassLibraryShared
             {
                 if (IsEmpty)
                     throw new Exception("Can't remove data from an empty circular buffer");
+                if (oldestPtr == oldestUnplottedPtr && numUnplottedElements > 0)
+                {   // as in Remove, an unplotted item that is discarded leaves the unplotted set
+                    oldestUnplottedPtr++;
+                    if (oldestUnplottedPtr >= maxCapacity)
+                        oldestUnplottedPtr = 0;
+                    numUnplottedElements--;
+                }
                 oldestPtr++;	// Remove without read
                 if (oldestPtr >= maxCapacity)
                     oldestPtr = 0;

@@ -45,13 +45,16 @@ namespace ClassLibraryShared
         public long samplesWritten = 0;
 
         /// <summary>
-        /// Resets the resampling position and both accumulators. A buffer of the same size is
+        /// Resets the resampling position, both accumulators with their sample count and the
+        /// ramp start. A buffer of the same size is
         /// cleared and reused. A size change replaces the buffer object.
         /// </summary>
         public void CreateResetCircularBuffer(int size)
         {
             audioPosition = 0;
             audioSum[0] = audioSum[1] = 0;
+            numSummedEphysSamples = 0;
+            lastSampleValue = 0;
             if (circularBuffer == null || circularBuffer.MaxCapacity != size)
                 circularBuffer = new CircularBuffer<float>(size);
             else
@@ -289,9 +292,9 @@ namespace ClassLibraryShared
                 drawAudioCursorDelegate();
                 Application.DoEvents();
                 Thread.Sleep(5);
-                // A stop from the UI, seen through the ref flag during DoEvents, or a stopped
-                // player ends the wait with false.
-                if (!AudioButtonPlaying || !waveOutPlayer.IsRunning())
+                // A stop from the UI, seen through the ref flag during DoEvents, or a stopped or
+                // missing player ends the wait with false.
+                if (!AudioButtonPlaying || waveOutPlayer == null || !waveOutPlayer.IsRunning())
                     return false;
             }
             return true;
@@ -307,7 +310,7 @@ namespace ClassLibraryShared
                 drawAudioCursor();
                 Application.DoEvents();
                 Thread.Sleep(5);
-                if (!AudioButtonPlaying || !waveOutPlayer.IsRunning())
+                if (!AudioButtonPlaying || waveOutPlayer == null || !waveOutPlayer.IsRunning())
                     return false;
             }
             return true;
@@ -327,7 +330,7 @@ namespace ClassLibraryShared
                 if (!audioPlaybackStarted && circularBuffer.RemainingCapacity <= toWrite * audioToEphysRatio * 2)
                 {
                     StartAudio(); // Callbacks from sound library
-                    audioPlaybackStarted = true;
+                    audioPlaybackStarted = waveOutPlayer != null;
                 }
                 // The cast truncates, e.g. 512 * 2.005 = 1026.56 waits for 1026.
                 if (!WaitCapacity((int)(toWrite * audioToEphysRatio), drawAudioCursorDelegate, ref AudioButtonPlaying))

@@ -306,11 +306,13 @@ namespace ClassLibraryShared
 
             graphicsOverlayBuffer.Clear(BackColor);
             // The back buffer spans the full Width by Height, while the bitmap uses ClientSize.
-            bufferedGraphics = BufferedGraphicsManager.Current.Allocate(CreateGraphics(), new Rectangle(0, 0, Width, Height));
+            overlayTargetGraphics = CreateGraphics();
+            bufferedGraphics = BufferedGraphicsManager.Current.Allocate(overlayTargetGraphics, new Rectangle(0, 0, Width, Height));
         }
         private void DisposeOverlayObjects()
         {
             if (bufferedGraphics != null) { bufferedGraphics.Dispose(); bufferedGraphics = null; }
+            if (overlayTargetGraphics != null) { overlayTargetGraphics.Dispose(); overlayTargetGraphics = null; }
             if (graphicsOverlayBuffer != null) { graphicsOverlayBuffer.Dispose(); graphicsOverlayBuffer = null; }
             if (_overlayBitmap != null) { _overlayBitmap.Dispose(); _overlayBitmap = null; }
         }
@@ -407,6 +409,7 @@ namespace ClassLibraryShared
         #endregion
         private Bitmap _overlayBitmap;
         private BufferedGraphics bufferedGraphics;
+        private Graphics overlayTargetGraphics;
         protected bool checkBoxAlreadyDrawn;
         private Graphics graphicsOverlayBuffer;
     }
