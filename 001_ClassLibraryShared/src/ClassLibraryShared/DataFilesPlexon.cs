@@ -383,8 +383,8 @@ namespace ClassLibraryShared
                if (br == null)
             {
                 MessageBox.Show("No data file has been selected or opened");
-                // This return is inside the try, so the finally block decrements again. Together
-                // with this line, that is two decrements for the single increment.
+                // This return is outside the try, so the finally block does not run and this line
+                // undoes the increment.
                 entries--;
                 return ReasonForStop.UserQuit;
             }
