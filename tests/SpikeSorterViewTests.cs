@@ -179,5 +179,19 @@ namespace MiteVex.Tests
                 Assert.Equal("bin time: 5.0 to 5.5ms\r\n20 spikes", view.textBoxStatus.Text);
             });
         }
+
+        [Fact]
+        public void ChoosingAnIntervalPanel_WithNoClusterPanelFocused_LeavesRemoveDisabled()
+        {
+            WithOpenRecording(TwoUnitsAtAFixedLag(), (form, sorter) =>
+            {
+                sorter.listBoxAvailableChannels.SelectedIndex = 1;
+                Grid<PanelClusterPlot>(sorter, "clusterPlotGridArray").GridInfo.FocusedPanelIndex = -1;
+
+                Raise(Grid<PanelInterspikePlot>(sorter, "interspikePlotGridArray").panelArray[1], "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0));
+
+                Assert.False(DialogDriver.Get<Button>(DialogDriver.Get<ControlClusters>(sorter, "controlClusters1"), "buttonRemove").Enabled);
+            });
+        }
     }
 }

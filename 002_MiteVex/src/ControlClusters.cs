@@ -57,19 +57,21 @@ namespace MiteVex
                 buttonDeleteUnit.Text = ($"Delete unit");
             }
             int trodeIndex = -1;
-            // A null group or a negative group index falls back to the focused panel.
+            // A null group or a negative group index falls back to the focused panel (none before
+            // Init has built the grid).
             if (groupIndex == null || groupIndex.TrodalGroupIndex < 0)
             {
-                trodeIndex = gridArrayRef.GridInfo.FocusedPanelIndex;
+                trodeIndex = gridArrayRef?.GridInfo.FocusedPanelIndex ?? -1;
             }
             else
             {
                 trodeIndex = groupIndex.TrodalGroupIndex;
             }
             EphysDataArray.TrodalGroup currentTrode = null;
-            // currentTrode stays null when no data array is loaded or the index is past the end of
-            // TrodeArray. The buttons are then disabled rather than indexing out of range.
-            if (gridArrayRef != null && gridArrayRef.GridInfo.PlxRef.DataArray != null && gridArrayRef.GridInfo.PlxRef.DataArray.TrodeArray != null && gridArrayRef.GridInfo.PlxRef.DataArray.TrodeArray.Length > trodeIndex)
+            // currentTrode stays null when no data array is loaded or the index is negative (no
+            // panel has focus) or past the end of TrodeArray. The buttons are then disabled rather
+            // than indexing out of range.
+            if (trodeIndex >= 0 && gridArrayRef != null && gridArrayRef.GridInfo.PlxRef.DataArray != null && gridArrayRef.GridInfo.PlxRef.DataArray.TrodeArray != null && gridArrayRef.GridInfo.PlxRef.DataArray.TrodeArray.Length > trodeIndex)
             {
                 currentTrode = gridArrayRef.GridInfo.PlxRef.DataArray.TrodeArray[trodeIndex];
             }
