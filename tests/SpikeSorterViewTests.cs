@@ -193,5 +193,18 @@ namespace MiteVex.Tests
                 Assert.False(DialogDriver.Get<Button>(DialogDriver.Get<ControlClusters>(sorter, "controlClusters1"), "buttonRemove").Enabled);
             });
         }
+
+        [Fact]
+        public void OpeningAnotherFile_TheOldGridsNoLongerFollowTheChosenChannel()
+        {
+            string path = RecordingWriter.Sample().WritePlx();
+            WithOpenRecording(path, (form, sorter) =>
+            {
+                var old = Grid<PanelSpikePlot>(sorter, "spikePlotGridArray");
+                Assert.True(form.OpenFile(path, new FileBase.SelectiveLoadParameters()));
+                sorter.listBoxAvailableChannels.SelectedIndex = 2;
+                Assert.Equal(0, old.GridInfo.FocusedPanelIndex);
+            });
+        }
     }
 }

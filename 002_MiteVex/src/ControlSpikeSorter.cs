@@ -184,8 +184,13 @@ namespace MiteVex
             panelISI.Controls.Clear();
             listBoxAvailableChannels.Items.Clear();
             // The sorting buttons are reset to group 0 before the grids are dropped; after this,
-            // handlers that use the grids must not run until Init succeeds again.
+            // handlers that use the grids must not run until Init succeeds again. Disposing the
+            // grids removes their event handlers, and Init adds them again for the next file.
             controlClusters1.RefreshSortingButtons(new EphysDataArray.TrodeGroupID(0), 0);
+            spikePlotGridArray?.Dispose();
+            clusterPlotGridArray?.Dispose();
+            interspikePlotGridArray?.Dispose();
+            EventAggregator.ChooseNewSelectedChannel -= EventAggregator_ChooseNewSelectedChannel;
             spikePlotGridArray = null;
             clusterPlotGridArray = null;
             interspikePlotGridArray = null;
