@@ -206,5 +206,31 @@ namespace MiteVex.Tests
                 Assert.Equal(0, old.GridInfo.FocusedPanelIndex);
             });
         }
+
+        [Fact]
+        public void AfterAPan_APolygonIsFoundWhereItIsDrawn()
+        {
+            WithOpenRecording(TwoUnitsAtAFixedLag(), (form, sorter) =>
+            {
+                sorter.listBoxAvailableChannels.SelectedIndex = 1;
+                var panel = Grid<PanelClusterPlot>(sorter, "clusterPlotGridArray").panelArray[0];
+                panel.Size = new System.Drawing.Size(400, 400);
+                Action<string, MouseButtons, int, int> mouse = (m, b, x, y) => Raise(panel, m, new MouseEventArgs(b, 1, x, y, 0));
+                // A right drag pans 100 pixels; then a 20-pixel square is drawn (its last point,
+                // the rubber band, is dropped when the double-click closes it) and hovered.
+                mouse("OnMouseDown", MouseButtons.Right, 100, 100);
+                mouse("OnMouseMove", MouseButtons.Right, 200, 100);
+                mouse("OnMouseUp", MouseButtons.Right, 200, 100);
+                EventAggregator.mouseStatusUpdateType = EventAggregator.UpdateType.Add;
+                mouse("OnMouseDown", MouseButtons.Left, 250, 150);
+                foreach (var (x, y) in new[] { (270, 150), (270, 170), (250, 170), (255, 165) })
+                    mouse("OnMouseMove", MouseButtons.Left, x, y);
+                mouse("OnMouseDoubleClick", MouseButtons.Left, 255, 165);
+                mouse("OnMouseMove", MouseButtons.None, 260, 160);
+                EventAggregator.mouseStatusUpdateType = EventAggregator.UpdateType.None;
+
+                Assert.True(panel.IsCurrentCursorPositionNearBox(out int box, out bool justOutside));
+            });
+        }
     }
 }

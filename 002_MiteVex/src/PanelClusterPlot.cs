@@ -507,14 +507,14 @@ namespace MiteVex
 			double rawRange = 65536;
 			// For each polygon, a vertex hit is tested first and the interior second, and the
 			// first polygon that matches wins. Cursor positions are converted to raw units around
-			// the panel centre, with no offset applied.
+			// the panel centre, less the pan offset, as the vertices are stored.
 			for (int nPoly = 0; nPoly < ((SortInformationGeneric)SortInfo).NumValidSortPolygons; nPoly++)
 			{
 				bool isNearVertex = ((SortInformationGeneric)SortInfo).SortPolygonList[nPoly].IsNearVertex(
 					GetPixel2RawFactor(Width, rawRange, gridInfoRef.xMagnification) *
-					(x - Width / 2),
+					(x - Width / 2) - gridInfoRef.xOffset,
 					GetPixel2RawFactor(Height, rawRange, gridInfoRef.yMagnification) *
-					((Height / 2) - y),
+					((Height / 2) - y) - gridInfoRef.yOffset,
 					GetPixel2RawFactor(Width, rawRange, gridInfoRef.xMagnification) *
 					CAPTURE_ZONE,
 					out int nearVertex,
@@ -534,9 +534,9 @@ namespace MiteVex
 				}
 				bool isInsidePolygon = ((SortInformationGeneric)SortInfo).SortPolygonList[nPoly].IsInsidePolygon(
 					GetPixel2RawFactor(Width, rawRange, gridInfoRef.xMagnification) *
-					(x - Width / 2),
+					(x - Width / 2) - gridInfoRef.xOffset,
 					GetPixel2RawFactor(Height, rawRange, gridInfoRef.yMagnification) *
-					((Height / 2) - y)
+					((Height / 2) - y) - gridInfoRef.yOffset
 				);
 				if (isInsidePolygon)
 				{
