@@ -232,5 +232,12 @@ namespace MiteVex.Tests
                 Assert.True(panel.IsCurrentCursorPositionNearBox(out int box, out bool justOutside));
             });
         }
+
+        [Fact]
+        public void MovingOverAnAnalysisPanel_BeforeAFileIsRead_IsIgnored()
+        {
+            using (var grid = new GridOfPanels<PanelAnalysisPlot>(1, new DataFilesPlexon(new RichTextBox()), null, null, true))
+                Raise(grid.panelArray[0], "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, 10, 10, 0));
+        }
     }
 }

@@ -103,6 +103,8 @@ namespace MiteVex {
     }
 
     private void PanelAnalysisPlot_MouseMove(object sender, MouseEventArgs e) {
+      if (gridInfoRef == null || gridInfoRef.PlxRef?.DataArray == null)
+        return;
 
       // Both coordinates have to change before anything runs, so a purely horizontal or vertical
       // move is ignored.
