@@ -181,5 +181,30 @@ namespace MiteVex.Tests
                 Preferences.Set(Preferences.PreferenceBoolean.FillHistograms, fill);
             }
         }
+
+        [Fact]
+        public void Preferences_ReadBackAChangeAtOnce_AndStoreChangesAfterAReset()
+        {
+            Preferences.Init();
+            double period = Preferences.TTL_TickPeriodMilliseconds, next = period == 5 ? 6 : 5;
+            bool fill = Preferences.Get(Preferences.PreferenceBoolean.FillHistograms);
+            try
+            {
+                Preferences.TTL_TickPeriodMilliseconds = next;
+                Assert.Equal(next, Preferences.TTL_TickPeriodMilliseconds);
+
+                Preferences.DeleteRegistryPreferences();
+                Preferences.Set(Preferences.PreferenceBoolean.FillHistograms, false);
+                // A restart reads the preferences from the registry again.
+                typeof(Preferences).GetField("softwareKey", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+                Preferences.Init();
+                Assert.False(Preferences.Get(Preferences.PreferenceBoolean.FillHistograms));
+            }
+            finally
+            {
+                Preferences.TTL_TickPeriodMilliseconds = period;
+                Preferences.Set(Preferences.PreferenceBoolean.FillHistograms, fill);
+            }
+        }
     }
 }

@@ -253,9 +253,10 @@ namespace MiteVex
         public static void DeleteRegistryPreferences()
         {
             ResetPreferencesProgramSpecific();
-            // Deleting the subkey leaves the open softwareKey handle in place, so the value
-            // deletions below still target it without throwing on missing values.
+            // The deleted subkey is created again at once, so softwareKey points at a live key for
+            // the value deletions below and for every later change.
             suiteKey.DeleteSubKey(ProgramName, false);
+            softwareKey = suiteKey.CreateSubKey(ProgramName, RegistryKeyPermissionCheck.ReadWriteSubTree);
 
             // bool deleting
             foreach (KeyValuePair<PreferenceBoolean, PrefInfo> kvp in PreferenceBooleanDictionary)
@@ -827,9 +828,9 @@ namespace MiteVex
                 // Clamps to the range (0, 1000], e.g. -5 is stored as 1 and 5000 as 1000.
                 if (value <= 0) { value = 1; }
                 if (value > 1000) { value = 1000; }
-                // The setter does not update cachedTickPeriod, so the getter keeps returning the
-                // old value until restart.
+                // The registry is written first; the getter then returns the new value at once.
                 softwareKey.SetValue("TTL_TickPeriod", value);
+                cachedTickPeriod = value;
             }
         }
 
