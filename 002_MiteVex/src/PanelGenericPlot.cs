@@ -85,6 +85,10 @@ namespace MiteVex {
 		private void EventAggregator_ChangedEnabledToolTip(bool enabled) {
 			toolTipEntireWindow.Active = enabled;
 		}
+		protected override void Dispose(bool disposing) {
+			EventAggregator.ChangedEnabledToolTip -= EventAggregator_ChangedEnabledToolTip;
+			base.Dispose(disposing);
+		}
 
 		#region Sort Info handling stuff; need to have one initialized remotely...
 		public SortInformationTrodalGroup SortInfo {
