@@ -68,13 +68,13 @@ namespace MiteVex {
 
       if (reDraw) {
         for (int row = 1; row <= maxNumOfUnits; row++) { 
-          // Rows span Height - 1 so the bottom edge of the last row stays on screen; with Height
-          // 401 and 4 units, row 2 spans 100 to 200.
+          // Rows span Height - 1 and columns Width - 1 so the bottom and right edges of the last
+          // cells stay on screen; with Height 401 and 4 units, row 2 spans 100 to 200.
           int Y0 = (row - 1) * (Height - 1) / maxNumOfUnits;
           int Y1 = row * (Height - 1) / maxNumOfUnits;
           for (int col = 1; col <= maxNumOfUnits; col++) {
-            int X0 = (col - 1) * Width / maxNumOfUnits;
-            int X1 = col * Width / maxNumOfUnits;
+            int X0 = (col - 1) * (Width - 1) / maxNumOfUnits;
+            int X1 = col * (Width - 1) / maxNumOfUnits;
             // Only the upper triangle, including the diagonal, gets a cell.
             if (col >= row)
               g.DrawRectangle(WhitePen, X0, Y0, X1 - X0, Y1 - Y0);
