@@ -106,9 +106,8 @@ namespace MiteVex {
       if (gridInfoRef == null || gridInfoRef.PlxRef?.DataArray == null)
         return;
 
-      // Both coordinates have to change before anything runs, so a purely horizontal or vertical
-      // move is ignored.
-      if (e.X != oldx && e.Y != oldy) {
+      // Only a move to a new position runs, whether it changes x, y or both.
+      if (e.X != oldx || e.Y != oldy) {
 
         var td = gridInfoRef.PlxRef.DataArray.TrodeArray[TrodalIndex];
         var histogramList = td.WireList[0].ChannelRasterData.crossCorrHistogram;
