@@ -293,8 +293,8 @@ namespace MiteVex
         }
         private void buttonDeleteWire_Click(object sender, EventArgs e)
         {
-            // The focused panel index is used both as the SpikeHeaderArray index and as the trode
-            // group.
+            // The focused panel index is the trode group; DeleteSelectedChannel names it by the
+            // group's first wire.
             DeleteSelectedChannel(gridArrayRef.GridInfo.FocusedPanelIndex);
         }
         public void DeleteSelectedChannel(int channel)
@@ -304,7 +304,7 @@ namespace MiteVex
                 return;
             }
             // Cancel leaves the channel untouched. Only OK continues.
-            if (MessageBox.Show($"Are you sure you want to delete all spike information for channel \"{gridArrayRef.GridInfo.PlxRef.SpikeHeaderArray[channel].Name}\"? (Original file on disk will not be altered.)", "Warning", MessageBoxButtons.OKCancel) == DialogResult.Cancel)
+            if (MessageBox.Show($"Are you sure you want to delete all spike information for channel \"{gridArrayRef.GridInfo.PlxRef.SpikeHeaderArray[channel * gridArrayRef.GridInfo.PlxRef.CurrentReadHeader.Trodalness].Name}\"? (Original file on disk will not be altered.)", "Warning", MessageBoxButtons.OKCancel) == DialogResult.Cancel)
             {
                 return;
             }

@@ -420,8 +420,8 @@ namespace MiteVex
                 int trodalGroup = rightClickedListBoxIndex - 1;
                 if (trodalGroup < 0)
                     return;
-                deleteAllDataInThisChannelToolStripMenuItem.Text = "Delete all spike data in channel " + plx.GetChannelIDfromIndex(trodalGroup) +
-                    " \"" + plx.SpikeHeaderArray[trodalGroup].Name + "\"";
+                deleteAllDataInThisChannelToolStripMenuItem.Text = "Delete all spike data in channel " + plx.GetChannelIDfromIndex(trodalGroup * plx.CurrentReadHeader.Trodalness) +
+                    " \"" + plx.SpikeHeaderArray[trodalGroup * plx.CurrentReadHeader.Trodalness].Name + "\"";
                 contextMenuStripChannelList.Show(listBoxAvailableChannels, r);
             }
         }

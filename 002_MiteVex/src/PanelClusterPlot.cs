@@ -342,7 +342,7 @@ namespace MiteVex
 				g.DrawRectangle(HaveFocus ? Pens.Red : Pens.Gray, rectangle);
 			}
 
-			g.DrawString("Channel " + gridInfoRef.PlxRef.GetChannelIDfromIndex(ChannelIndex), textFont, WhiteTextBrush, 3, 2);
+			g.DrawString("Channel " + gridInfoRef.PlxRef.GetChannelIDfromIndex(ChannelIndex * gridInfoRef.PlxRef.CurrentReadHeader.Trodalness), textFont, WhiteTextBrush, 3, 2);
 			string num_points_string = numPointsShowing + " points";
 			SizeF size = g.MeasureString(num_points_string, textFont);
 			g.DrawString(num_points_string, textFont, WhiteTextBrush, Width - size.Width - 5, 0);
