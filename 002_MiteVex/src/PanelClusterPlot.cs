@@ -30,7 +30,7 @@ namespace MiteVex
 		private int prevPolygonY = 0;
 		private double startOffsetX;
 		private double startOffsetY;
-		private static Task t = null;
+		private Task t = null;
 		private bool triggerRestartDotSearch = false;
 		public static Spike[] spikeClosestToCursor = new Spike[256];
 		private StringBuilder statusTextBuilder = new StringBuilder(2048);
