@@ -437,10 +437,16 @@ namespace MiteVex
 			finally
 			{
 				// Clearing the task reference under the lock lets MouseMove start a new search
-				// after this one returns or throws.
+				// after this one returns or throws; a restart that came too late for the loop
+				// starts that search here.
 				lock (lockObjectTask)
 				{
 					t = null;
+					if (triggerRestartDotSearch)
+					{
+						triggerRestartDotSearch = false;
+						startThreadedDotSearch(restartX, restartY);
+					}
 				}
 			}
 		}
