@@ -229,6 +229,7 @@ namespace MiteVex {
 					gridInfoRef.SingleGroupDisplay = false;
 					break;
 				case PanelDisplayMode.Toggle:
+					gridInfoRef.SingleGroupDisplay = !gridInfoRef.SingleGroupDisplay;
 					break;
 			}
 		}
