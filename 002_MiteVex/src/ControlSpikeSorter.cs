@@ -184,8 +184,13 @@ namespace MiteVex
             panelISI.Controls.Clear();
             listBoxAvailableChannels.Items.Clear();
             // The sorting buttons are reset to group 0 before the grids are dropped; after this,
-            // handlers that use the grids must not run until Init succeeds again.
+            // handlers that use the grids must not run until Init succeeds again. Disposing the
+            // grids removes their event handlers, and Init adds them again for the next file.
             controlClusters1.RefreshSortingButtons(new EphysDataArray.TrodeGroupID(0), 0);
+            spikePlotGridArray?.Dispose();
+            clusterPlotGridArray?.Dispose();
+            interspikePlotGridArray?.Dispose();
+            EventAggregator.ChooseNewSelectedChannel -= EventAggregator_ChooseNewSelectedChannel;
             spikePlotGridArray = null;
             clusterPlotGridArray = null;
             interspikePlotGridArray = null;
@@ -415,8 +420,8 @@ namespace MiteVex
                 int trodalGroup = rightClickedListBoxIndex - 1;
                 if (trodalGroup < 0)
                     return;
-                deleteAllDataInThisChannelToolStripMenuItem.Text = "Delete all spike data in channel " + plx.GetChannelIDfromIndex(trodalGroup) +
-                    " \"" + plx.SpikeHeaderArray[trodalGroup].Name + "\"";
+                deleteAllDataInThisChannelToolStripMenuItem.Text = "Delete all spike data in channel " + plx.GetChannelIDfromIndex(trodalGroup * plx.CurrentReadHeader.Trodalness) +
+                    " \"" + plx.SpikeHeaderArray[trodalGroup * plx.CurrentReadHeader.Trodalness].Name + "\"";
                 contextMenuStripChannelList.Show(listBoxAvailableChannels, r);
             }
         }

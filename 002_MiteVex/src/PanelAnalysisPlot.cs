@@ -68,13 +68,13 @@ namespace MiteVex {
 
       if (reDraw) {
         for (int row = 1; row <= maxNumOfUnits; row++) { 
-          // Rows span Height - 1 so the bottom edge of the last row stays on screen; with Height
-          // 401 and 4 units, row 2 spans 100 to 200.
+          // Rows span Height - 1 and columns Width - 1 so the bottom and right edges of the last
+          // cells stay on screen; with Height 401 and 4 units, row 2 spans 100 to 200.
           int Y0 = (row - 1) * (Height - 1) / maxNumOfUnits;
           int Y1 = row * (Height - 1) / maxNumOfUnits;
           for (int col = 1; col <= maxNumOfUnits; col++) {
-            int X0 = (col - 1) * Width / maxNumOfUnits;
-            int X1 = col * Width / maxNumOfUnits;
+            int X0 = (col - 1) * (Width - 1) / maxNumOfUnits;
+            int X1 = col * (Width - 1) / maxNumOfUnits;
             // Only the upper triangle, including the diagonal, gets a cell.
             if (col >= row)
               g.DrawRectangle(WhitePen, X0, Y0, X1 - X0, Y1 - Y0);
@@ -103,10 +103,11 @@ namespace MiteVex {
     }
 
     private void PanelAnalysisPlot_MouseMove(object sender, MouseEventArgs e) {
+      if (gridInfoRef == null || gridInfoRef.PlxRef?.DataArray == null)
+        return;
 
-      // Both coordinates have to change before anything runs, so a purely horizontal or vertical
-      // move is ignored.
-      if (e.X != oldx && e.Y != oldy) {
+      // Only a move to a new position runs, whether it changes x, y or both.
+      if (e.X != oldx || e.Y != oldy) {
 
         var td = gridInfoRef.PlxRef.DataArray.TrodeArray[TrodalIndex];
         var histogramList = td.WireList[0].ChannelRasterData.crossCorrHistogram;

@@ -30,7 +30,7 @@ namespace MiteVex
 		private int prevPolygonY = 0;
 		private double startOffsetX;
 		private double startOffsetY;
-		private static Task t = null;
+		private Task t = null;
 		private bool triggerRestartDotSearch = false;
 		public static Spike[] spikeClosestToCursor = new Spike[256];
 		private StringBuilder statusTextBuilder = new StringBuilder(2048);
@@ -342,7 +342,7 @@ namespace MiteVex
 				g.DrawRectangle(HaveFocus ? Pens.Red : Pens.Gray, rectangle);
 			}
 
-			g.DrawString("Channel " + gridInfoRef.PlxRef.GetChannelIDfromIndex(ChannelIndex), textFont, WhiteTextBrush, 3, 2);
+			g.DrawString("Channel " + gridInfoRef.PlxRef.GetChannelIDfromIndex(ChannelIndex * gridInfoRef.PlxRef.CurrentReadHeader.Trodalness), textFont, WhiteTextBrush, 3, 2);
 			string num_points_string = numPointsShowing + " points";
 			SizeF size = g.MeasureString(num_points_string, textFont);
 			g.DrawString(num_points_string, textFont, WhiteTextBrush, Width - size.Width - 5, 0);
@@ -437,10 +437,16 @@ namespace MiteVex
 			finally
 			{
 				// Clearing the task reference under the lock lets MouseMove start a new search
-				// after this one returns or throws.
+				// after this one returns or throws; a restart that came too late for the loop
+				// starts that search here.
 				lock (lockObjectTask)
 				{
 					t = null;
+					if (triggerRestartDotSearch)
+					{
+						triggerRestartDotSearch = false;
+						startThreadedDotSearch(restartX, restartY);
+					}
 				}
 			}
 		}
@@ -507,14 +513,14 @@ namespace MiteVex
 			double rawRange = 65536;
 			// For each polygon, a vertex hit is tested first and the interior second, and the
 			// first polygon that matches wins. Cursor positions are converted to raw units around
-			// the panel centre, with no offset applied.
+			// the panel centre, less the pan offset, as the vertices are stored.
 			for (int nPoly = 0; nPoly < ((SortInformationGeneric)SortInfo).NumValidSortPolygons; nPoly++)
 			{
 				bool isNearVertex = ((SortInformationGeneric)SortInfo).SortPolygonList[nPoly].IsNearVertex(
 					GetPixel2RawFactor(Width, rawRange, gridInfoRef.xMagnification) *
-					(x - Width / 2),
+					(x - Width / 2) - gridInfoRef.xOffset,
 					GetPixel2RawFactor(Height, rawRange, gridInfoRef.yMagnification) *
-					((Height / 2) - y),
+					((Height / 2) - y) - gridInfoRef.yOffset,
 					GetPixel2RawFactor(Width, rawRange, gridInfoRef.xMagnification) *
 					CAPTURE_ZONE,
 					out int nearVertex,
@@ -534,9 +540,9 @@ namespace MiteVex
 				}
 				bool isInsidePolygon = ((SortInformationGeneric)SortInfo).SortPolygonList[nPoly].IsInsidePolygon(
 					GetPixel2RawFactor(Width, rawRange, gridInfoRef.xMagnification) *
-					(x - Width / 2),
+					(x - Width / 2) - gridInfoRef.xOffset,
 					GetPixel2RawFactor(Height, rawRange, gridInfoRef.yMagnification) *
-					((Height / 2) - y)
+					((Height / 2) - y) - gridInfoRef.yOffset
 				);
 				if (isInsidePolygon)
 				{
