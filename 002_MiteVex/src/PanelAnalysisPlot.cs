@@ -95,7 +95,8 @@ namespace MiteVex {
 
       // used to be YtoPixel
       var row1 = (row + 1) * (Height - 1) / maxRowCol;
-      // Integer arithmetic: with Width 350, 100 bins and 4 units the result is 0, not 0.875.
+      // The magnification and the bin count are doubles: with Width 350, 100 bins and 4 units the
+      // result is 0.875.
       var pixelsPerBin = Width * gridInfoRef.xMagnification / h.NumBins / maxRowCol; // 350 * 1 / 100 / 4 = 0.875
 
       var pen = unit != 0 ? GetPen(unit, false) : WhitePen;

@@ -78,8 +78,8 @@ namespace MiteVex {
 
       // used to be YtoPixel
       var y1 = (row + 1) * (Height - 1) / maxRowCol;
-      // Integer product and divisions truncate before assignment, so small cells give 0 pixels per
-      // bin; with Width 350, magnification 4, 100 bins and 4 units it is 3.
+      // The magnification and the bin count are doubles, so the pixels per bin keep their
+      // fraction; with Width 350, magnification 4, 100 bins and 4 units it is 3.5.
       double pixelsPerBin = Width * gridInfoRef.xMagnification / h.NumBins / maxRowCol; // 350 * 1 / 100 / 4 = 0.875
 
       double oldX = -1;
