@@ -115,7 +115,6 @@ namespace MiteVex
             _gridArray = gridArrayRef;  // Output parameter
             this.parentControl = parentControl;
             baseControl.gridArrayRef = _gridArray;
-            gridArrayRef = _gridArray;
             gridArrayRef.SetFullScreenMode(PanelGenericPlot.PanelDisplayMode.SingleGroupDisplay);
 
             // The initial zoom is 2^WidebandScaleFactorBits. For example, 4 bits gives 16.
@@ -210,7 +209,7 @@ namespace MiteVex
             }
             // With "Use time range" checked, only spikes in the selected file region are
             // revalidated. A null range covers the whole channel.
-            gridArrayRef.GridInfo.PlxRef.ReclassifyAndUpdateHeaderCounts(EventAggregator.CurrentlySelectedChannelIndex, (short)0, EventAggregator.UpdateType.Revalidate, checkBoxShowInRange.Checked ? EventAggregator.SelectedFileRegionTrackBarRange : null);
+            gridArrayRef.GridInfo.PlxRef.ReclassifyAndUpdateHeaderCounts(EventAggregator.CurrentlySelectedChannelIndex, 0, EventAggregator.UpdateType.Revalidate, checkBoxShowInRange.Checked ? EventAggregator.SelectedFileRegionTrackBarRange : null);
             EventAggregator.TriggerRefreshVisiblePlots();
         }
         private void buttonResetMagnification_Click(object sender, EventArgs e)
@@ -311,7 +310,7 @@ namespace MiteVex
             EphysDataArray.TrodeGroupID tID = new EphysDataArray.TrodeGroupID(channel);
             // Spikes are unsorted before PCA is recalculated and the plots refreshed, so both see
             // the new classification.
-            gridArrayRef.GridInfo.PlxRef.ReclassifyAndUpdateHeaderCounts(tID, (short)0, EventAggregator.UpdateType.DeleteChannel, null);
+            gridArrayRef.GridInfo.PlxRef.ReclassifyAndUpdateHeaderCounts(tID, 0, EventAggregator.UpdateType.DeleteChannel, null);
             EventAggregator.TriggerRecalculatePCA(tID);
             EventAggregator.TriggerRefreshVisiblePlots();
         }

@@ -126,8 +126,8 @@ namespace MiteVex {
 
       statusTextBuilder.Length = 0;
       statusTextBuilder.Append("Channel " + (this.ChannelIndex + 1) + "\r\n\r\n");
-      double spanSec = x * gridInfoRef.PlxRef.DataArray.TrodeArray[TrodalIndex].WireList[0].ChannelRasterData.isiHistogram[0].MaxBinMilliseconds / (double)gridInfoRef.xMagnification / (double)Width;
-      statusTextBuilder.Append("X: " + Tools.formatValue(spanSec / 1000.0, 2) + "s\r\n");
+      double ms = x * gridInfoRef.PlxRef.DataArray.TrodeArray[TrodalIndex].WireList[0].ChannelRasterData.isiHistogram[0].MaxBinMilliseconds / gridInfoRef.xMagnification / Width;
+      statusTextBuilder.Append("X: " + Tools.formatValue(ms / 1000.0, 2) + "s\r\n");
 
 
     }
@@ -148,7 +148,7 @@ namespace MiteVex {
 
     protected override void OnMouseWheel(MouseEventArgs e) {
       // One wheel notch is 120, so each notch steps magnification by one, clamped to 1 through 10.
-      gridInfoRef.xMagnification += ((int)e.Delta / 120);
+      gridInfoRef.xMagnification += (e.Delta / 120);
       if (gridInfoRef.xMagnification < 1)
         gridInfoRef.xMagnification = 1;
       if (gridInfoRef.xMagnification > 10)

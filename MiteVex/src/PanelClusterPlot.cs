@@ -153,7 +153,7 @@ namespace MiteVex
 			if (e.KeyCode == Keys.Escape)
 			{
 				isDefiningPolygon = false;
-				((SortInformationGeneric)SortInfo).CancelSortPolygon();
+				SortInfo.CancelSortPolygon();
 				Invalidate();
 				Cursor = Cursors.Arrow;
 			}
@@ -309,10 +309,10 @@ namespace MiteVex
 				}
 				// Polygons are redrawn on every paint, not only on a full redraw, so an outline
 				// being drawn tracks the mouse without repainting the spikes.
-				for (int i = 0; i < ((SortInformationGeneric)SortInfo).SortPolygonList.Count; i++)
+				for (int i = 0; i < SortInfo.SortPolygonList.Count; i++)
 				{
 					penToUse = GetPen(SelectedInterspikePanel, false);
-					Polygon poly = ((SortInformationGeneric)SortInfo).SortPolygonList[i];
+					Polygon poly = SortInfo.SortPolygonList[i];
 					Polygon.Vertex prevVert = null;
 					// For a closed polygon, starting from the last vertex adds the closing edge
 					// back to the first vertex. For an open polygon, the first vertex only sets
@@ -514,9 +514,9 @@ namespace MiteVex
 			// For each polygon, a vertex hit is tested first and the interior second, and the
 			// first polygon that matches wins. Cursor positions are converted to raw units around
 			// the panel centre, less the pan offset, as the vertices are stored.
-			for (int nPoly = 0; nPoly < ((SortInformationGeneric)SortInfo).NumValidSortPolygons; nPoly++)
+			for (int nPoly = 0; nPoly < SortInfo.NumValidSortPolygons; nPoly++)
 			{
-				bool isNearVertex = ((SortInformationGeneric)SortInfo).SortPolygonList[nPoly].IsNearVertex(
+				bool isNearVertex = SortInfo.SortPolygonList[nPoly].IsNearVertex(
 					GetPixel2RawFactor(Width, rawRange, gridInfoRef.xMagnification) *
 					(x - Width / 2) - gridInfoRef.xOffset,
 					GetPixel2RawFactor(Height, rawRange, gridInfoRef.yMagnification) *
@@ -538,7 +538,7 @@ namespace MiteVex
 					whichSortBoxIsNearbyZeroBased = nPoly;
 					break;
 				}
-				bool isInsidePolygon = ((SortInformationGeneric)SortInfo).SortPolygonList[nPoly].IsInsidePolygon(
+				bool isInsidePolygon = SortInfo.SortPolygonList[nPoly].IsInsidePolygon(
 					GetPixel2RawFactor(Width, rawRange, gridInfoRef.xMagnification) *
 					(x - Width / 2) - gridInfoRef.xOffset,
 					GetPixel2RawFactor(Height, rawRange, gridInfoRef.yMagnification) *
@@ -594,11 +594,11 @@ namespace MiteVex
 				{
 					mouseStatusWaveIdentificationMethod = WaveformIdentificationMethod.Region;
 					mouseDownLocation = new Point(e.X, e.Y);
-					((SortInformationGeneric)SortInfo).DeleteAllSortPolygons();
+					SortInfo.DeleteAllSortPolygons();
 					double rawRange = 65536;
 					double rawPixelX = GetPixel2RawFactor(Width, rawRange, gridInfoRef.xMagnification);
 					double rawPixelY = GetPixel2RawFactor(Height, rawRange, gridInfoRef.yMagnification);
-					((SortInformationGeneric)SortInfo).StartSortPolygon((rawPixelX * (e.X - (Width / 2))) - gridInfoRef.xOffset, (rawPixelY * ((Height / 2) - e.Y)) - gridInfoRef.yOffset, false);
+					SortInfo.StartSortPolygon((rawPixelX * (e.X - (Width / 2))) - gridInfoRef.xOffset, (rawPixelY * ((Height / 2) - e.Y)) - gridInfoRef.yOffset, false);
 					prevPolygonX = e.X;
 					prevPolygonY = e.Y;
 					Invalidate();
@@ -667,7 +667,7 @@ namespace MiteVex
 				// the vertex count low.
 				if (Math.Sqrt(deltaX * deltaX + deltaY * deltaY) > 2.0)
 				{
-					((SortInformationGeneric)SortInfo).AddVertexToSortPolygon(Pixel2RawX(e.X, rawRange), Pixel2RawY(e.Y, rawRange));
+					SortInfo.AddVertexToSortPolygon(Pixel2RawX(e.X, rawRange), Pixel2RawY(e.Y, rawRange));
 					prevPolygonX = e.X;
 					prevPolygonY = e.Y;
 					Invalidate();
@@ -737,7 +737,7 @@ namespace MiteVex
 			// and the mode resets to NONE.
 			if (mouseStatusUpdateType != UpdateType.None)
 			{
-				((SortInformationGeneric)SortInfo).FinishSortPolygon();
+				SortInfo.FinishSortPolygon();
 				isDefiningPolygon = false;
 
 				int selectedInterspikePanel = EventAggregator.SelectedInterspikePanel;
@@ -752,12 +752,12 @@ namespace MiteVex
 						0
 					);
 
-					((SortInformationGeneric)SortInfo).DeleteAllSortPolygons(); // Remove the polygon from the cluster display that was used for sorting
+					SortInfo.DeleteAllSortPolygons(); // Remove the polygon from the cluster display that was used for sorting
 					TriggerRefreshVisiblePlots();
 				}
 				else
 				{
-					((SortInformationGeneric)SortInfo).DeleteAllSortPolygons();
+					SortInfo.DeleteAllSortPolygons();
 				}
 				mouseStatusUpdateType = UpdateType.None;
 				mouseStatusWaveIdentificationMethod = WaveformIdentificationMethod.None;
@@ -770,7 +770,7 @@ namespace MiteVex
 				if (isDefiningPolygon)
 				{
 					isDefiningPolygon = false;
-					((SortInformationGeneric)SortInfo).FinishSortPolygon();
+					SortInfo.FinishSortPolygon();
 					InvalidateEraseRedraw();
 				}
 			}
@@ -782,7 +782,7 @@ namespace MiteVex
 				if (isDefiningPolygon)
 				{
 					isDefiningPolygon = false;
-					((SortInformationGeneric)SortInfo).CancelSortPolygon();
+					SortInfo.CancelSortPolygon();
 					Invalidate();
 					Cursor = Cursors.Arrow;
 				}
@@ -814,7 +814,7 @@ namespace MiteVex
 
 			if (isDefiningPolygon)
 			{
-				((SortInformationGeneric)SortInfo).FinishSortPolygon();
+				SortInfo.FinishSortPolygon();
 				InvalidateEraseRedraw();
 				isDefiningPolygon = false;
 				return;

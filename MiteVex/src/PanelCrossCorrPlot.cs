@@ -158,7 +158,7 @@ namespace MiteVex {
           double pixelsPerBin = Width * gridInfoRef.xMagnification / h.NumBins / nUnits; // 350 * 1 / 100 / 4 = 0.875
           
           // Signed lag of the pointer from the cell centre, negative to the left.
-          double clickedXmilliseconds = (e.X - mx) / (double)pixelsPerBin * h.BinWidthMilliseconds;
+          double clickedXmilliseconds = (e.X - mx) / pixelsPerBin * h.BinWidthMilliseconds;
 
           // Get some details about this histogram bin, including its tallest bin
           double tallestBinStart;
@@ -196,8 +196,8 @@ namespace MiteVex {
       statusTextBuilder.Length = 0;
       statusTextBuilder.Append("Channel " + (this.ChannelIndex + 1) + "\r\n\r\n");
 
-      double spanSec = x * gridInfoRef.PlxRef.DataArray.TrodeArray[TrodalIndex].WireList[0].ChannelRasterData.isiHistogram[0].MaxBinMilliseconds / (double)gridInfoRef.xMagnification / (double)Width;
-      statusTextBuilder.Append("X: " + Tools.formatValue(spanSec / 1000.0, 2) + "s\r\n");
+      double ms = x * gridInfoRef.PlxRef.DataArray.TrodeArray[TrodalIndex].WireList[0].ChannelRasterData.isiHistogram[0].MaxBinMilliseconds / gridInfoRef.xMagnification / Width;
+      statusTextBuilder.Append("X: " + Tools.formatValue(ms / 1000.0, 2) + "s\r\n");
     }
 
     protected override void OnMouseDoubleClick(MouseEventArgs e) {
@@ -234,7 +234,7 @@ namespace MiteVex {
             deltaModifier *= 2;
           }
 
-      gridInfoRef.xMagnification += ((int)deltaModifier / 120);
+      gridInfoRef.xMagnification += (deltaModifier / 120);
       if (gridInfoRef.xMagnification < 1)
         gridInfoRef.xMagnification = 1;
       if (gridInfoRef.xMagnification > MAX_ZOOM) // Really need an up to 100x still but glitched when last multiple line plots in CrossCorrelograms drawn, probably out of memory 

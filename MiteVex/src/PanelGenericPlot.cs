@@ -273,7 +273,7 @@ namespace MiteVex {
 			return (double)pixelRange / voltageRange * softwareMagnification;
 		}
 		protected double GetPixel2RawFactor (int pixelRange, double voltageRange, double softwareMagnification) {
-			return (double)voltageRange / pixelRange / softwareMagnification;
+			return voltageRange / pixelRange / softwareMagnification;
 		}
 		protected double Pixel2RawX (int pixels, double range) {
 			// The panel centre maps to zero before the offset is subtracted; the Y version flips
@@ -385,7 +385,7 @@ namespace MiteVex {
 
 						// The range label uses histogram 0's MaxBinMilliseconds for every unit,
 						// divided by the zoom, so it matches the x span the plot actually shows.
-						double endMs = ((ClassLibraryShared.Histogram)wire.ChannelRasterData.isiHistogram[0]).MaxBinMilliseconds / gridInfoRef.xMagnification;
+						double endMs = wire.ChannelRasterData.isiHistogram[0].MaxBinMilliseconds / gridInfoRef.xMagnification;
 						toDisplay = "0 - " + endMs.ToString("0.0") + " ms";
 						DrawRightAlignedText(g, toDisplay, textBrush, yz);
 						// The previous label's measured height is reused here because this line is
@@ -412,11 +412,11 @@ namespace MiteVex {
 
 			// Each bin after the first is drawn from the previous bin's x to its own, so bin 0
 			// only seeds oldxpos/oldypos and a histogram with one bin draws nothing.
-			for (int i=0; i<((Histogram)h).NumBins; i++) {
+			for (int i=0; i<h.NumBins; i++) {
 				// Bin x is scaled by xMagnification, so at magnification 2 only the first half of
 				// the bins lands inside the panel; e.g. with 400 px and 100 bins, bin 30 sits at
 				// 30*400*2/100 = 240.
-				xpos = (int)((float)i * (float) this.Width * gridInfoRef.xMagnification / ((Histogram)h).NumBins);
+				xpos = (int)((float)i * (float) this.Width * gridInfoRef.xMagnification / h.NumBins);
 				ypos = GetYcoordFromBin(h, i);
 				if (i>0) {
 					if (fill)
@@ -429,7 +429,7 @@ namespace MiteVex {
 			}
 			// The dashed marker is placed at 1 ms on the magnified axis; with MaxBinMilliseconds
 			// 100, Width 400 and magnification 1 it sits at x = 4.
-			int vertX = (int)(1d * gridInfoRef.xMagnification * (float)(this.Width) / ((Histogram)h).MaxBinMilliseconds);
+			int vertX = (int)(1d * gridInfoRef.xMagnification * (float)(this.Width) / h.MaxBinMilliseconds);
 			g.DrawLine(AxesPen, vertX, 0, vertX, this.Height - 1);
 			return;
 		}
@@ -438,11 +438,11 @@ namespace MiteVex {
 			int maxYCoord = this.Height - 1;
 			// An empty histogram has no scale to divide by, so every bin is pinned to the bottom
 			// row instead of dividing by zero.
-			if (((Histogram)h).MaxElementsInBin == 0)
+			if (h.MaxElementsInBin == 0)
 				return maxYCoord;
 			// The tallest bin reaches 90% of the height, leaving headroom at the top; with Height
 			// 101 and a bin at the maximum count, y = 100 - 90 = 10.
-			return (int)((double)(maxYCoord) - (((Histogram)h)[binIndex] * (double)(maxYCoord) * 0.9/((Histogram)h).MaxElementsInBin));
+			return (int)((double)(maxYCoord) - (h[binIndex] * (double)(maxYCoord) * 0.9/h.MaxElementsInBin));
 		}
 
 		void PanelInterspikePlot_MouseMove(object sender, MouseEventArgs e) {
@@ -456,13 +456,13 @@ namespace MiteVex {
 					// This is the inverse of the x mapping used when plotting: pixel to
 					// milliseconds, undoing xMagnification and Width, and taking the time range
 					// from histogram 0.
-					double ms = e.X * ((Histogram)isiHistos[0]).MaxBinMilliseconds / gridInfoRef.xMagnification / Width;
+					double ms = e.X * isiHistos[0].MaxBinMilliseconds / gridInfoRef.xMagnification / Width;
 					double improvedMS;
 					int improvedBin;
 					// The count and the y position both come from the histogram indexed by
 					// SubpanelIndex, while DrawHistograms indexes by ChannelIndex, so the two
 					// indexes must refer to the same unit.
-					int count = ((Histogram)isiHistos[SubpanelIndex]).GetCountFromMillisecond(ms, out improvedMS, out improvedBin, HistogramMode.LeftJustify);
+					int count = isiHistos[SubpanelIndex].GetCountFromMillisecond(ms, out improvedMS, out improvedBin, HistogramMode.LeftJustify);
 
 					int isiYpos = GetYcoordFromBin(isiHistos[SubpanelIndex], improvedBin);
 					// The bin tooltip turns on only while the cursor is within 30 px vertically of
@@ -499,7 +499,7 @@ namespace MiteVex {
 			statusTextBuilder.Length = 0;
 			statusTextBuilder.Append("Channel " + (this.ChannelIndex+1).ToString() + "\r\n\r\n");
 
-			double ms = x * ((Histogram)gridInfoRef.PlxRef.DataArray.TrodeArray[gridInfoRef.IsiChannelNumber.TrodalGroupIndex].WireList[0].ChannelRasterData.isiHistogram[0]).MaxBinMilliseconds / gridInfoRef.xMagnification / Width;
+			double ms = x * gridInfoRef.PlxRef.DataArray.TrodeArray[gridInfoRef.IsiChannelNumber.TrodalGroupIndex].WireList[0].ChannelRasterData.isiHistogram[0].MaxBinMilliseconds / gridInfoRef.xMagnification / Width;
 			statusTextBuilder.Append("X: " + QuaneTia.Tools.formatValue(ms/1000, 2, false) + "s\r\n");
 		}
 

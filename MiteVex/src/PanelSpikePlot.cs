@@ -356,7 +356,7 @@ namespace MiteVex
                     statusTextBuilder.Append("Time range:\r\n " + Tools.formatValue(numSecondsBefore, 2, false) + "s to " + Tools.formatValue(numSecondsAfter, 2, false) + "s\r\n\r\n");
 
                     // Get the Y range (symmetrical around zero)
-                    statusTextBuilder.Append("Voltage range:\r\n  " + Tools.formatValue((double)-rangeHigh / 2 / gridInfoRef.yMagnification, 2, false) + "V - " + Tools.formatValue((double)rangeHigh / 2 / gridInfoRef.yMagnification, 2, false) + "V\r\n\r\n");
+                    statusTextBuilder.Append("Voltage range:\r\n  " + Tools.formatValue(-rangeHigh / 2 / gridInfoRef.yMagnification, 2, false) + "V - " + Tools.formatValue(rangeHigh / 2 / gridInfoRef.yMagnification, 2, false) + "V\r\n\r\n");
 
                     statusTextBuilder.Append("X = " + Tools.formatValue(GetTimeSecondsFromXPixels(x), 2, false) + "s\r\n");
                     statusTextBuilder.Append("Y = " + Tools.formatValue(GetVoltageFromYPixels(y, rangeHigh), 2, false) + "V\r\n\r\n");
@@ -643,7 +643,7 @@ namespace MiteVex
             if (pixels > (maxPlusOne - 3 - 1))
                 return maxPlusOne - 3 - 1;
 
-            return (int)pixels;
+            return pixels;
         }
 
         /// <summary>

@@ -59,7 +59,7 @@ namespace ClassLibraryShared
                     return false;
                 }
 
-                DataArray = new EphysDataArray(CurrentReadHeader as FileHeader);
+                DataArray = new EphysDataArray(CurrentReadHeader);
 
                 SpikeHeaderArray = new SpikeChanHeader[CurrentReadHeader.NumSpikeChannels];
                 ContinuousHeaderArray = new ContinuousChannelHeader[CurrentReadHeader.NumContinuousChannels];
@@ -426,7 +426,7 @@ namespace ClassLibraryShared
                                                 // count for this channel ID. The header count must
                                                 // therefore not be lower than the actual number of
                                                 // spikes.
-                                                sc.Spikes = new EphysDataArray.Spike[CurrentReadHeader.GetTotalSpikeCount((short)channelID)];
+                                                sc.Spikes = new EphysDataArray.Spike[CurrentReadHeader.GetTotalSpikeCount(channelID)];
                                             }
                                             sc.StoreSpikeTimestamp(tmpReadDataBlockHeader.Unit, longTimestamp, dataWords > 0);
                                         }
@@ -440,7 +440,7 @@ namespace ClassLibraryShared
                                             // Abort stops the scan after this line. Ignore hides
                                             // the message for the rest of the scan. Retry
                                             // continues but asks again on the next bad unit.
-                                            DialogResult res = MessageBox.Show("Warning: Found spike data block with unit ID " + tmpReadDataBlockHeader.Unit.ToString() + ", which is not listed in allowed range (0-" + (7).ToString() + ").  File may be corrupted. Stop, continue, or ignore error?", "Error", MessageBoxButtons.AbortRetryIgnore);
+                                            DialogResult res = MessageBox.Show("Warning: Found spike data block with unit ID " + tmpReadDataBlockHeader.Unit.ToString() + ", which is not listed in allowed range (0-7).  File may be corrupted. Stop, continue, or ignore error?", "Error", MessageBoxButtons.AbortRetryIgnore);
                                             if (res == DialogResult.Abort)
                                                 ReasonStopped = ReasonForStop.Error;
                                             else if (res == DialogResult.Ignore)

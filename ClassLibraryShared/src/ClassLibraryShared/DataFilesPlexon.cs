@@ -496,7 +496,7 @@ namespace ClassLibraryShared
                                 if ((index % 5000) == 0)
                                 {
                                     EventAggregator.TriggerUpdateMemoryReport();
-                                    if ((long)Tools.GetAvailableVirtualMemory() < 50000000)
+                                    if (Tools.GetAvailableVirtualMemory() < 50000000)
                                     {
                                         if (MessageBox.Show("Available memory is getting low. Continue loading file? (This may fail, and it is recommended you use \"Load Selective\", which allows selective loading of some file components and not others.", "Warning", MessageBoxButtons.YesNo) == DialogResult.No)
                                         {

@@ -82,7 +82,7 @@ namespace ClassLibraryShared
                         }
                         else if (format == 3)
                         {
-                            return (int)(diagnostic);
+                            return diagnostic;
                         }
                         return 0;
 
@@ -265,7 +265,7 @@ namespace ClassLibraryShared
             }
             public DatFileHeader(double adfreq, int numSlowchans, System.UInt16 spikeMagnitudeMV, System.UInt16 slowMagnitudeMV, DateTime startTime)
                 : base(adfreq, 0, 0, numSlowchans,
-                (byte)16,
+                16,
                 spikeMagnitudeMV, slowMagnitudeMV, 1, 0, 1, "", startTime)
             {
             }
@@ -307,7 +307,7 @@ namespace ClassLibraryShared
                         // Each packet is preceded by an 8-byte timestamp that the scan skips. The
                         // channel byte position depends on the format, as in ReadDataGramHeader.
                         tmpDataGram.mode_word = (System.UInt16)br.ReadInt16();
-                        ADFrequency = (int)br.ReadInt16();
+                        ADFrequency = br.ReadInt16();
                         ChangedCountsFlag = false;
 
                         // A CRC packet's channel byte holds its CRC period. Its payload is the
@@ -350,7 +350,7 @@ namespace ClassLibraryShared
                                 break;
                         }
 
-                        br.ReadBytes((int)(NumContinuousChannels) * datagramNSamples * 2);
+                        br.ReadBytes(NumContinuousChannels * datagramNSamples * 2);
                         // A data packet with the TTL mode bit carries one bit per sample after the
                         // samples, as ScanData reads them.
                         if (tmpDataGram.AcquiringTTL && !tmpDataGram.IsCRCpacket)
@@ -408,9 +408,9 @@ namespace ClassLibraryShared
                 }
 
                 if (format < 3)
-                    numChansMostRecentDataBlock = (short)buf[0x0A];
+                    numChansMostRecentDataBlock = buf[0x0A];
                 else
-                    numChansMostRecentDataBlock = (short)buf[0x09];
+                    numChansMostRecentDataBlock = buf[0x09];
                 int SamplesPerSec = (buf[0x0F] << 8) + buf[0x0E];
                 int elapsedsec = (buf[0x11] << 8) + buf[0x10];
                 int seqnum = (buf[0x13] << 8) + buf[0x12];
@@ -455,7 +455,7 @@ namespace ClassLibraryShared
                 tmpReadDataBlockHeader.ChannelID = -1;
                 tmpReadDataBlockHeader.Unit = -1;
                 tmpReadDataBlockHeader.NumberOfWaveforms = (short)(numSamplesMostRecentDataBlock * numChansMostRecentDataBlock);
-                tmpReadDataBlockHeader.NumberOfWordsInWaveform = (short)1;
+                tmpReadDataBlockHeader.NumberOfWordsInWaveform = 1;
 
                 // A packet whose channel count or rate differs from the file header stops the
                 // scan, because per-channel arrays are sized from the header.
@@ -513,7 +513,7 @@ namespace ClassLibraryShared
                 CurrentReadHeader.EVCounts = new int[202];
                 ContinuousHeaderArray = new DataStructuresBase.ContinuousChannelHeader[CurrentReadHeader.NumContinuousChannels];
                 for (short i = 0; i < CurrentReadHeader.NumContinuousChannels; i++)
-                    ContinuousHeaderArray[i] = new ContinuousChannelHeader(  (i+1).ToString(), i, CurrentReadHeader.ADFrequency, 1, (int)CurrentReadHeader.PreAmpGain);
+                    ContinuousHeaderArray[i] = new ContinuousChannelHeader(  (i+1).ToString(), i, CurrentReadHeader.ADFrequency, 1, CurrentReadHeader.PreAmpGain);
 
                 DataArray = new EphysDataArray(CurrentReadHeader);
                 if (!DataArray.Init(contents, CurrentReadHeader, null, EventHeaderArray, ContinuousHeaderArray))
@@ -726,7 +726,7 @@ namespace ClassLibraryShared
                             // loop is pumped, so the stop flag can be set mid-scan.
                             if (j%5000 == 0)//update timestamp and gui so I can abort if it takes too long
                             {
-                                EventAggregator.UpdateProgressBar((double)(br.BaseStream.Position) / (double)readFileLength);
+                                EventAggregator.UpdateProgressBar((double)br.BaseStream.Position / readFileLength);
                                 Application.DoEvents();
                                 if(j%20000 == 0)
                                     EventAggregator.TriggerUpdateMemoryReport();
@@ -770,8 +770,8 @@ namespace ClassLibraryShared
                                                 channelData = DataArray.ContinuousChanArray[i];
                                             if (channelData.blockArray == null)
                                                 channelData.blockArray = new List<EphysDataArray.ContinuousBlockInfo>();
-                                            var newBlock = new EphysDataArray.ContinuousBlockInfo((short)(i + 1), stamp, (short)numSamplesPerAc,
-                                                preReadPosition, CurrentReadHeader.ExactAdFrequency, null, -0x8000, 0x7fff);
+                                            var newBlock = new EphysDataArray.ContinuousBlockInfo(i + 1, stamp, numSamplesPerAc,
+                                                preReadPosition, CurrentReadHeader.ExactAdFrequency, null, Int16.MinValue, Int16.MaxValue);
                                             channelData.blockArray.Add(newBlock);
                                             // The buffer is sized by the per-channel sample count
                                             // from the channel lookup, not by the byte count read,
@@ -839,8 +839,7 @@ namespace ClassLibraryShared
                             // header. Example: 86 samples need 86/8+1 = 11 bytes.
                             if (HasModeBit(ModeBit.USING_TTL))
                             {
-                                int ttlBits = (int)((numSamplesMostRecentDataBlock / 8) + 1);
-                                br.ReadBytes(ttlBits);
+                                br.ReadBytes(numSamplesMostRecentDataBlock / 8 + 1);
 
                             }
                             if (printText & allDataWanted)

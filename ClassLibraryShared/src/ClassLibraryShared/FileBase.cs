@@ -26,7 +26,7 @@ namespace ClassLibraryShared
                 // A short stream throws with the position left partway through the field.
                 if (br.Read(b, 0, 1) <= 0)
                 {
-                    throw new EndOfStreamException(String.Format("Unexpected end of file"));
+                    throw new EndOfStreamException("Unexpected end of file");
                 }
                 if (!foundEnd && b[0] == 0)
                     foundEnd = true;
@@ -166,7 +166,6 @@ namespace ClassLibraryShared
                     // read it during writing. This local fs is separate from the reading field fs.
                     FileStream fs = new FileStream(filepath, FileMode.Create,
                         FileAccess.ReadWrite, FileShare.Read);
-                    string pp = Directory.GetCurrentDirectory();
                     bw = new BinaryWriter(fs);
                     allowDataWriting = immediatelyAllowDataWriting;
                 }

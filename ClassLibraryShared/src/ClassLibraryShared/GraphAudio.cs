@@ -236,7 +236,7 @@ namespace ClassLibraryShared
                     if (circularBuffer.IsFull)
                         break;
                     if (ephysSamples != null)
-                        val = (float)(ephysSamples[i] * scale); // no oversampling; audio buffer should mimic things
+                        val = ephysSamples[i] * scale; // no oversampling; audio buffer should mimic things
                     // Writes each input until the position is at or below 0, carrying the deficit.
                     // Ratio 2.5 writes 3, then 2, then 3 samples, averaging 2.5.
                     audioPosition += audioToEphysRatio;

@@ -80,11 +80,11 @@ namespace ClassLibraryShared
 
         public double BinWidthMilliseconds { get { return (maxBinMilliseconds - minBinMilliseconds) / histBins.Length; } }
 
-        public double NumBins { get { return (double)histBins.Length; } }
+        public double NumBins { get { return histBins.Length; } }
 
-        public double TotalElements { get { return (double)numValuesAdded; } }
+        public double TotalElements { get { return numValuesAdded; } }
 
-        public double MaxElementsInBin { get { return (double)maxNumberInBin; } }
+        public double MaxElementsInBin { get { return maxNumberInBin; } }
 
 
         public void Clear()

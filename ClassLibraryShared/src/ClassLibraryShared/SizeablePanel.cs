@@ -109,8 +109,7 @@ namespace ClassLibraryShared
             if (_overlay && graphicsOverlayBuffer != null)
             {
                 // do the work on the back buffer, then draw it to the real screen in FinalizePaint
-                PaintEventArgs e2 = new PaintEventArgs(graphicsOverlayBuffer, e.ClipRectangle);
-                base.OnPaint(e2);
+                base.OnPaint(new PaintEventArgs(graphicsOverlayBuffer, e.ClipRectangle));
                 DrawCheckBoxOnPanel(graphicsOverlayBuffer);
                 FinalizePaint(e);
             }

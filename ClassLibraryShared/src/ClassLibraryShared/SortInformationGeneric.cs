@@ -238,8 +238,8 @@ namespace ClassLibraryShared
                 for (int i = 0; i < NumVertexes; i++)
                 {
                     // rotate units of data from XY (-1 to 1) --> Angle position on Plx XY screen
-                    double x = (double)sourcePoly.Vertices[i].X - sourcePoly.centroidX;
-                    double y = (double)sourcePoly.Vertices[i].Y - sourcePoly.centroidY;
+                    double x = sourcePoly.Vertices[i].X - sourcePoly.centroidX;
+                    double y = sourcePoly.Vertices[i].Y - sourcePoly.centroidY;
                     Vertices[i].X = x * Math.Cos(angle) - y * Math.Sin(angle) + sourcePoly.centroidX;
                     Vertices[i].Y = y * Math.Cos(angle) + x * Math.Sin(angle) + sourcePoly.centroidY;
                 }
