@@ -246,8 +246,8 @@ namespace MiteVex
 
                 // The visible span is scaled to 0x10000 units. For example, points spanning
                 // 100..4196 give xSize 4096 and a magnification of 16.
-                gridArrayRef.GridInfo.xMagnification = (float)(0x10000 / xSize);
-                gridArrayRef.GridInfo.yMagnification = (float)(0x10000 / ySize);
+                gridArrayRef.GridInfo.xMagnification = (float)(EphysDataArray.SORT_POINT_RANGE / xSize);
+                gridArrayRef.GridInfo.yMagnification = (float)(EphysDataArray.SORT_POINT_RANGE / ySize);
 
                 // The negated midpoint centres the cloud. For 100..4196 the offset is -2148.
                 gridArrayRef.GridInfo.xOffset = -(clusterGridInfo.MinSortPoint1 + clusterGridInfo.MaxSortPoint1) / 2;

@@ -81,7 +81,7 @@ namespace MiteVex
 			g.Clear(Color.Black);
 			// Raw feature values are treated as spanning 65536 units, which is the range of a
 			// 16-bit sample, and pixel scaling is derived from this span.
-			double rawRange = 65536; //  http://en.wikipedia.org/wiki/Word_%28computer_architecture%29
+			double rawRange = SORT_POINT_RANGE; //  http://en.wikipedia.org/wiki/Word_%28computer_architecture%29
 			double factorX = GetRaw2PixelFactor(Width, rawRange, gridInfoRef.xMagnification);
 			double factorY = GetRaw2PixelFactor(Height, rawRange, gridInfoRef.yMagnification);
 
@@ -181,7 +181,7 @@ namespace MiteVex
 			}
 			if (!gridInfoRef.SingleGroupDisplay || Visible)
 			{
-				double rawRange = 65536; //  http://en.wikipedia.org/wiki/Word_%28computer_architecture%29
+				double rawRange = SORT_POINT_RANGE; //  http://en.wikipedia.org/wiki/Word_%28computer_architecture%29
 				double rawPixelX = GetRaw2PixelFactor(Width, rawRange, gridInfoRef.xMagnification);
 				double rawPixelY = GetRaw2PixelFactor(Height, rawRange, gridInfoRef.yMagnification);
 				if (reDraw)
@@ -354,7 +354,7 @@ namespace MiteVex
 			TrodalGroup trodeGroup = gridInfoRef.PlxRef.DataArray.TrodeArray[TrodalIndex];
 			SpikeChannel spikeChannel = trodeGroup.WireList[0];
 
-			double rawRange = 65536; //  http://en.wikipedia.org/wiki/Word_%28computer_architecture%29
+			double rawRange = SORT_POINT_RANGE; //  http://en.wikipedia.org/wiki/Word_%28computer_architecture%29
 
 			// scanCount counts the searches started, and MouseMove displays it in the status box.
 			scanCount++;
@@ -510,7 +510,7 @@ namespace MiteVex
 			whichVertexIsNearby = -1;
 			whichSortBoxIsNearbyZeroBased = -1;
 			isJustOutsideVertex = false;
-			double rawRange = 65536;
+			double rawRange = SORT_POINT_RANGE;
 			// For each polygon, a vertex hit is tested first and the interior second, and the
 			// first polygon that matches wins. Cursor positions are converted to raw units around
 			// the panel centre, less the pan offset, as the vertices are stored.
@@ -595,7 +595,7 @@ namespace MiteVex
 					mouseStatusWaveIdentificationMethod = WaveformIdentificationMethod.Region;
 					mouseDownLocation = new Point(e.X, e.Y);
 					SortInfo.DeleteAllSortPolygons();
-					double rawRange = 65536;
+					double rawRange = SORT_POINT_RANGE;
 					double rawPixelX = GetPixel2RawFactor(Width, rawRange, gridInfoRef.xMagnification);
 					double rawPixelY = GetPixel2RawFactor(Height, rawRange, gridInfoRef.yMagnification);
 					SortInfo.StartSortPolygon((rawPixelX * (e.X - (Width / 2))) - gridInfoRef.xOffset, (rawPixelY * ((Height / 2) - e.Y)) - gridInfoRef.yOffset, false);
@@ -660,7 +660,7 @@ namespace MiteVex
 			}
 			else if (isDefiningPolygon)
 			{
-				double rawRange = 65536;
+				double rawRange = SORT_POINT_RANGE;
 				int deltaX = e.X - prevPolygonX;
 				int deltaY = e.Y - prevPolygonY;
 				// A vertex is added only after the cursor moves more than 2 pixels, which keeps
@@ -675,7 +675,7 @@ namespace MiteVex
 			}
 			else if (panning)
 			{
-				double rawRange = 65536;
+				double rawRange = SORT_POINT_RANGE;
 				// pan around the window, never zooming
 				gridInfoRef.xOffset = startOffsetX + ((e.X - mouseDownLocation.X) * GetPixel2RawFactor(Width, rawRange, gridInfoRef.xMagnification));
 				gridInfoRef.yOffset = startOffsetY + ((mouseDownLocation.Y - e.Y) * GetPixel2RawFactor(Height, rawRange, gridInfoRef.yMagnification));
@@ -825,8 +825,8 @@ namespace MiteVex
 
 		protected override void OnMouseWheel(MouseEventArgs e)
 		{
-			double x = (e.X - (Width / 2)) * GetPixel2RawFactor(Width, 65536, gridInfoRef.xMagnification);
-			double y = ((Height / 2) - e.Y) * GetPixel2RawFactor(Height, 65536, gridInfoRef.yMagnification);
+			double x = (e.X - (Width / 2)) * GetPixel2RawFactor(Width, SORT_POINT_RANGE, gridInfoRef.xMagnification);
+			double y = ((Height / 2) - e.Y) * GetPixel2RawFactor(Height, SORT_POINT_RANGE, gridInfoRef.yMagnification);
 			// Each wheel notch zooms by a fixed ±0.25 step on a log scale, centred on the cursor
 			// position in raw units.
 			if (e.Delta > 0)

@@ -408,7 +408,7 @@ namespace ClassLibraryShared
                                     }
                                     // Units -1 through 7 are accepted. Anything else goes to the
                                     // warning, and the spike is not stored.
-                                    if (tmpReadDataBlockHeader.Unit >= -1 && tmpReadDataBlockHeader.Unit < 8)
+                                    if (tmpReadDataBlockHeader.Unit >= -1 && tmpReadDataBlockHeader.Unit < SharedConstants.MAX_SPIKE_SORT_CATEGORIES)
                                     {
                                         EphysDataArray.SpikeChannel sc = DataArray.SingleWireArray[fileIndex];
                                         // Timestamps are stored only on the first pass over a

@@ -609,7 +609,7 @@ namespace ClassLibraryShared
                                             // Units from -1 through 7 are accepted. Anything
                                             // outside that range prompts the user, unless they
                                             // already chose Ignore.
-                                            if (tmpReadDataBlockHeader.Unit >= -1 && tmpReadDataBlockHeader.Unit < 8)
+                                            if (tmpReadDataBlockHeader.Unit >= -1 && tmpReadDataBlockHeader.Unit < SharedConstants.MAX_SPIKE_SORT_CATEGORIES)
                                             {
                                                 SpikeChannel sc =DataArray.SingleWireArray[j];
                                                 // Timestamps are recorded only until the channel's

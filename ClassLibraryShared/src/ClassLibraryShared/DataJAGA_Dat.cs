@@ -36,19 +36,19 @@ namespace ClassLibraryShared
 
             public bool AcquiringTTL
             {
-                get { return (mode_word & (0x8000)) > 0; }
+                get { return (mode_word & GetModeWord(ModeBit.USING_TTL)) > 0; }
             }
             public bool IsCRCpacket
             {
-                get { return (mode_word & (0x4000)) > 0; }
+                get { return (mode_word & GetModeWord(ModeBit.IS_CRC)) > 0; }
             }
             public bool HaveBacklogCount
             {
-                get { return (mode_word & (0x2000)) > 0; }
+                get { return (mode_word & GetModeWord(ModeBit.HAS_BACKLOG_INFO)) > 0; }
             }
             public bool HaveDiscardedCounter
             {
-                get { return (mode_word & (0x1000)) > 0; }
+                get { return (mode_word & GetModeWord(ModeBit.HAS_DISCARDED_INFO)) > 0; }
             }
             public System.UInt16 BitsPerSample
             {
@@ -161,7 +161,7 @@ namespace ClassLibraryShared
                 samples_per_second = GetUShort(buf, 6);
                 elapsed_seconds = GetUShort(buf, 8);
                 sequence_number = GetUShort(buf, 10);
-                if (format == 2)
+                if (format == JAGA_FORMAT_CRC_EXTENDED)
                 {
                     diagnostic = GetUShort(buf, 12);
                     // Format 2 headers carry a diagnostic word, so they are two bytes longer than
@@ -326,7 +326,7 @@ namespace ClassLibraryShared
                         // These bytes skip elapsed seconds and sequence number. Format 2 adds the
                         // diagnostic word.
                         br.ReadBytes(4);
-                        if (Version == 2)
+                        if (Version == JAGA_FORMAT_CRC_EXTENDED)
                         {
                             br.ReadInt16();
                         }

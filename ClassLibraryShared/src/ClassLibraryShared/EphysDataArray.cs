@@ -87,8 +87,8 @@ namespace ClassLibraryShared
             public Spike[] Spikes;
             public int NumTotalReadSpikes;
             // Spikes (timestamps) and waveforms counted by unit 0-7.
-            public int[] NumCountedSpikes = new int[8];
-            public int[] NumCountedWaveforms = new int[8];
+            public int[] NumCountedSpikes = new int[SharedConstants.MAX_SPIKE_SORT_CATEGORIES];
+            public int[] NumCountedWaveforms = new int[SharedConstants.MAX_SPIKE_SORT_CATEGORIES];
             public bool HaveCountedSpikes;
             public bool HaveStoredSpikeTimestamps;
             public bool HaveStoredSpikeWaveforms;

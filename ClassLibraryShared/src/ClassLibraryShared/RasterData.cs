@@ -12,11 +12,10 @@ namespace ClassLibraryShared
         public const int NUM_CROSS_CORR_MILLISECONDS = 1000;
 
         /// <summary>
-        /// Eight units. AddCrossCorr hard-codes 8 as its bound, so resizing these arrays means
-        /// changing that check too.
+        /// One histogram per unit, and one per pair of units.
         /// </summary>
-        public ISIhistogram[] isiHistogram = new ISIhistogram[8];
-        public Histogram[,] crossCorrHistogram = new Histogram[8, 8];
+        public ISIhistogram[] isiHistogram = new ISIhistogram[SharedConstants.MAX_SPIKE_SORT_CATEGORIES];
+        public Histogram[,] crossCorrHistogram = new Histogram[SharedConstants.MAX_SPIKE_SORT_CATEGORIES, SharedConstants.MAX_SPIKE_SORT_CATEGORIES];
 
         public RasterData()
         {
@@ -46,7 +45,7 @@ namespace ClassLibraryShared
         public bool AddCrossCorr(int unit1, int unit2, double interspikeInterval)
         {
             // Out-of-range unit numbers are ignored and reported with false.
-            if (unit1 < 0 || unit2 < 0 || unit1 >= 8 || unit2 >= 8)
+            if (unit1 < 0 || unit2 < 0 || unit1 >= SharedConstants.MAX_SPIKE_SORT_CATEGORIES || unit2 >= SharedConstants.MAX_SPIKE_SORT_CATEGORIES)
                 return false;
             crossCorrHistogram[unit1, unit2].AddValue(interspikeInterval, HistogramMode.LeftJustify);
             // Each event is stored twice: [unit1, unit2] at +t and [unit2, unit1] at -t, so every
