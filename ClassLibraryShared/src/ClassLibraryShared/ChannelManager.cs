@@ -83,9 +83,9 @@ namespace ClassLibraryShared
 
             if (tree.Nodes.Count < 1) return;
 
-			foreach (TreeNode tn2 in tree.Nodes[0].Nodes)
+			foreach (TreeNode spikeChannelNode in tree.Nodes[0].Nodes)
 			{
-				foreach (TreeNode n in tn2.Nodes)
+				foreach (TreeNode n in spikeChannelNode.Nodes)
 				{
 					if (n.Checked)
 					{

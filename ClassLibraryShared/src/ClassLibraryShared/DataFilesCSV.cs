@@ -303,12 +303,12 @@ namespace ClassLibraryShared
                             // The end tick of a block is its timestamp plus one tick per sample,
                             // minus one. A 3-sample spike at 1000 ends at 1002. This assumes one
                             // tick per sample.
-                            long featureByTicks = longTimestamp;
+                            long blockEndTick = longTimestamp;
                             if (tmpReadDataBlockHeader.Type == DataType.ContinuousWaveform || tmpReadDataBlockHeader.Type == DataType.SpikeWaveform)
-                                featureByTicks += tmpReadDataBlockHeader.NumberOfWaveforms * tmpReadDataBlockHeader.NumberOfWordsInWaveform - 1;
+                                blockEndTick += tmpReadDataBlockHeader.NumberOfWaveforms * tmpReadDataBlockHeader.NumberOfWordsInWaveform - 1;
 
-                            if (largestTimestamp < featureByTicks)
-                                largestTimestamp = featureByTicks;
+                            if (largestTimestamp < blockEndTick)
+                                largestTimestamp = blockEndTick;
                             int dataWords = tmpReadDataBlockHeader.NumberOfWaveforms * tmpReadDataBlockHeader.NumberOfWordsInWaveform;
 
                             // Spike and event text accumulates in sb and is posted per line below.

@@ -474,7 +474,7 @@ namespace ClassLibraryShared
                             // This is the total 16-bit word count of the block's payload. Every
                             // branch must consume exactly 2 * this many bytes, or the next block
                             // header will be read misaligned.
-                            int numWordsInWaveform = tmpReadDataBlockHeader.NumberOfWaveforms * tmpReadDataBlockHeader.NumberOfWordsInWaveform;
+                            int dataWords = tmpReadDataBlockHeader.NumberOfWaveforms * tmpReadDataBlockHeader.NumberOfWordsInWaveform;
 
                             // The RichTextBox is updated only when updateRTB is a multiple of
                             // 5000. The short sleep lets the UI thread drain its queued
@@ -520,16 +520,16 @@ namespace ClassLibraryShared
                                         if (tmpReadDataBlockHeader.NumberOfWaveforms == 0 && tmpReadDataBlockHeader.NumberOfWordsInWaveform > 0)
                                         {
                                             tmpReadDataBlockHeader.NumberOfWaveforms = 1;    //to fix the plx file wave form reading problem for almost finished experiments
-                                            numWordsInWaveform = tmpReadDataBlockHeader.NumberOfWaveforms * tmpReadDataBlockHeader.NumberOfWordsInWaveform;
+                                            dataWords = tmpReadDataBlockHeader.NumberOfWaveforms * tmpReadDataBlockHeader.NumberOfWordsInWaveform;
                                         }
                                         // With no spike channels in the header, the payload is
                                         // skipped so the stream stays aligned, and the block is
                                         // neither printed nor counted.
                                         if (CurrentReadHeader.NumSpikeChannels == 0)
                                         {
-                                            if (numWordsInWaveform > 0)
+                                            if (dataWords > 0)
                                             {
-                                                br.ReadBytes(numWordsInWaveform * 2);
+                                                br.ReadBytes(dataWords * 2);
                                             }
                                             continue;
                                         }
@@ -562,7 +562,7 @@ namespace ClassLibraryShared
                                             canStoreIt = false;//Can't both ScanMode.StoreUnStoredChannels and ScanMode.StoreTrodalGroup
                                         }
                                         
-                                        if (numWordsInWaveform > 0)
+                                        if (dataWords > 0)
                                         {
                                             try
                                             {
@@ -573,18 +573,18 @@ namespace ClassLibraryShared
                                                 {
                                                     // The buffer is only grown, never shrunk. At 128 or
                                                     // more words it is reallocated to the exact size.
-                                                    if (numWordsInWaveform >= SpikeDataArray.Length)
+                                                    if (dataWords >= SpikeDataArray.Length)
                                                     {
-                                                        SpikeDataArray = new short[numWordsInWaveform];
+                                                        SpikeDataArray = new short[dataWords];
                                                     }
-                                                    for (int i = 0; i < numWordsInWaveform; i++)
+                                                    for (int i = 0; i < dataWords; i++)
                                                     {
                                                         SpikeDataArray[i] = br.ReadInt16();
                                                     }
                                                 }
                                                 else
                                                 {
-                                                    br.ReadBytes(2 * numWordsInWaveform);
+                                                    br.ReadBytes(2 * dataWords);
                                                 }
                                             }
                                             catch (System.IO.IOException ev)
@@ -628,11 +628,11 @@ namespace ClassLibraryShared
                                                     // The spike array is sized once, from the header's
                                                     // total count for this channel ID.
                                                     if (sc.Spikes == null) sc.Spikes = new Spike[CurrentReadHeader.GetTotalSpikeCount(tmpReadDataBlockHeader.ChannelID)];
-                                                    sc.StoreSpikeTimestamp(tmpReadDataBlockHeader.Unit, tmpReadDataBlockHeader.GetEntireTimestamp(), numWordsInWaveform>0);
+                                                    sc.StoreSpikeTimestamp(tmpReadDataBlockHeader.Unit, tmpReadDataBlockHeader.GetEntireTimestamp(), dataWords>0);
                                                 }
                                                 if (canStoreIt)
                                                 {
-                                                    sc.StoreSpikeWaveform(tmpReadDataBlockHeader.Unit, SpikeDataArray, numWordsInWaveform);
+                                                    sc.StoreSpikeWaveform(tmpReadDataBlockHeader.Unit, SpikeDataArray, dataWords);
                                                 }
                                             }
                                             else
@@ -661,9 +661,9 @@ namespace ClassLibraryShared
                                     {
                                         if (CurrentReadHeader.NumEventChannels == 0)
                                         {
-                                            if (numWordsInWaveform > 0)
+                                            if (dataWords > 0)
                                             {
-                                                br.ReadBytes(numWordsInWaveform * 2);
+                                                br.ReadBytes(dataWords * 2);
                                             }
                                             continue;
                                         }
@@ -708,9 +708,9 @@ namespace ClassLibraryShared
                                         // header lines up.
                                         try
                                         {
-                                            if (numWordsInWaveform > 0)
+                                            if (dataWords > 0)
                                             {
-                                                br.ReadBytes(numWordsInWaveform * 2);
+                                                br.ReadBytes(dataWords * 2);
                                             }
                                         }
                                         catch (System.IO.IOException ev)
@@ -728,9 +728,9 @@ namespace ClassLibraryShared
                                         {
                                             try
                                             {
-                                                if (numWordsInWaveform > 0)
+                                                if (dataWords > 0)
                                                 {
-                                                    br.ReadBytes(numWordsInWaveform * 2);
+                                                    br.ReadBytes(dataWords * 2);
                                                 }
                                                 continue;
                                             }
@@ -761,7 +761,7 @@ namespace ClassLibraryShared
                                         else
                                         {
                                             canPrintIt = true;
-                                            DataArray.EventAndContinuousCounts.AddContinuousBlockCount(j, numWordsInWaveform);
+                                            DataArray.EventAndContinuousCounts.AddContinuousBlockCount(j, dataWords);
                                             // The minimum starts at the largest short and the
                                             // maximum at the smallest, so the first sample sets
                                             // both. If the samples are not read, these sentinels
@@ -771,7 +771,7 @@ namespace ClassLibraryShared
                                             // Samples are kept in memory only when loading
                                             // everything, or when printing.
                                             canStoreIt = (printText && canPrintIt) || scanMode == ScanMode.StoreEverythingAllowedBySelectiveLoadParameters;
-                                            if (numWordsInWaveform > 0)
+                                            if (dataWords > 0)
                                             {
                                                 //Added this try/catch if file trucated it crashes whole progam
                                                 try
@@ -780,11 +780,11 @@ namespace ClassLibraryShared
                                                     {
                                                         // A fresh array is allocated for every block,
                                                         // because the stored block keeps a reference to it.
-                                                        ContinuousSampleValues = new short[numWordsInWaveform];
+                                                        ContinuousSampleValues = new short[dataWords];
                                                         fixed (short* s = ContinuousSampleValues)
                                                         {
                                                             short* sp = s;
-                                                            for (int i = 0; i < numWordsInWaveform; i++)
+                                                            for (int i = 0; i < dataWords; i++)
                                                             {
                                                                 short val = br.ReadInt16();
                                                                 *sp++ = val;
@@ -795,7 +795,7 @@ namespace ClassLibraryShared
                                                     }
                                                     else
                                                     {
-                                                        br.ReadBytes(2 * numWordsInWaveform);
+                                                        br.ReadBytes(2 * dataWords);
                                                     }
                                                 }
                                                 catch (System.IO.IOException ev)

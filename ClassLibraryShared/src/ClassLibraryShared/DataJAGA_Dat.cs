@@ -587,7 +587,6 @@ namespace ClassLibraryShared
         }
         public override ReasonForStop ScanData(bool printText, bool printWaveformValues, bool printUnsortedUnits, bool printInvalidatedUnits, ScanMode scanMode, FileBase.SelectiveLoadParameters sl, EphysDataArray.TrodeGroupID group = null)
         {
-            CheckBox[] clearEvents = EventAggregator.CheckBoxEvents;
             // Guards against re-entry, for example from Application.DoEvents during a scan. A
             // nested call returns at once instead of rescanning.
             if (entries > 0)
@@ -602,8 +601,8 @@ namespace ClassLibraryShared
             }
             
             entries++;
-            Stopwatch sw = new Stopwatch();
-            sw.Start();
+            Stopwatch stopWatch = new Stopwatch();
+            stopWatch.Start();
             Int64 lostSamples = 0; // All counters begin at zero
             try
             {
@@ -639,7 +638,7 @@ namespace ClassLibraryShared
 
                     System.Text.StringBuilder Line = new System.Text.StringBuilder("");
 
-                    bool inaccurateCountsLessThanZeroMessageDisplayed = false;
+                    bool unknownEventTypeWarningShown = false;
 
                     int numEntries = 0;
                     Int64 endPreviousEntry = 0;
@@ -706,13 +705,13 @@ namespace ClassLibraryShared
                                 lostSamples += (stamp - endPreviousEntry);
                             }
                             int numWaveforms = tmpReadDataBlockHeader.NumberOfWaveforms;
-                            int numSamplesPerAc = numWaveforms / numChansMostRecentDataBlock;
+                            int numSamplesPerChannel = numWaveforms / numChansMostRecentDataBlock;
 
                             // A packet that starts earlier than the previous end leaves the end
                             // marker unchanged, so overlapping or repeated packets do not move it
                             // backwards.
                             if(stamp >= endPreviousEntry)
-                                endPreviousEntry = stamp + numSamplesPerAc;
+                                endPreviousEntry = stamp + numSamplesPerChannel;
 
                             if (numEntries%5000 == 0 & printText)
                             {
@@ -741,7 +740,7 @@ namespace ClassLibraryShared
                                 for (short ch = 0; ch < numChansMostRecentDataBlock; ch++)
                                 {
                                     if (ch >= 0 && ch < 1024)
-                                        DataArray.EventAndContinuousCounts.AddContinuousBlockCount(ch, numSamplesPerAc);
+                                        DataArray.EventAndContinuousCounts.AddContinuousBlockCount(ch, numSamplesPerChannel);
                                 }
                                 // Always load if we haven't established how many samples per block
                                 wantThisData = (!DataArray.EventAndContinuousCounts.ContinuousCountsValid) || (printText & allDataWanted);
@@ -770,7 +769,7 @@ namespace ClassLibraryShared
                                                 channelData = DataArray.ContinuousChanArray[i];
                                             if (channelData.blockArray == null)
                                                 channelData.blockArray = new List<EphysDataArray.ContinuousBlockInfo>();
-                                            var newBlock = new EphysDataArray.ContinuousBlockInfo(i + 1, stamp, numSamplesPerAc,
+                                            var newBlock = new EphysDataArray.ContinuousBlockInfo(i + 1, stamp, numSamplesPerChannel,
                                                 preReadPosition, CurrentReadHeader.ExactAdFrequency, null, Int16.MinValue, Int16.MaxValue);
                                             channelData.blockArray.Add(newBlock);
                                             // The buffer is sized by the per-channel sample count
@@ -829,9 +828,9 @@ namespace ClassLibraryShared
 
                                 // The warning is shown only once per scan so a file of bad packets
                                 // does not raise one dialog per packet.
-                                if (!inaccurateCountsLessThanZeroMessageDisplayed)
+                                if (!unknownEventTypeWarningShown)
                                     MessageBox.Show("Warning: found unrecognized event type " + tmpReadDataBlockHeader.Type.ToString());
-                                inaccurateCountsLessThanZeroMessageDisplayed = true;
+                                unknownEventTypeWarningShown = true;
                                 wantThisData = false;
                             }
                             // With the TTL mode bit set, each packet carries one bit per sample
@@ -884,8 +883,8 @@ namespace ClassLibraryShared
                         EventAggregator.UpdateProgressBar(0.0);
                         return ReasonForStop.Error;
                     }
-                    sw.Stop();
-                    PostScan(scanMode, group, endPreviousEntry, sw.ElapsedMilliseconds);
+                    stopWatch.Stop();
+                    PostScan(scanMode, group, endPreviousEntry, stopWatch.ElapsedMilliseconds);
                     #region Put text into textbox
                     if (Line.Length > 0 & printText)
                         rtbData.BeginInvoke(new Action<string>(rtbData.AppendText), Line.ToString());//print rest

@@ -225,13 +225,13 @@ namespace ClassLibraryShared
         /// EventAggregator.TrodalDetectMode, else the header's 1, 2 or 4), the event and
         /// continuous channels and their counts.
         /// </summary>
-        public bool Init(FileBase.SelectiveLoadParameters sl, DataStructuresBase.FileHeader fh, DataStructuresBase.SpikeChanHeader[] s, DataStructuresBase.EventHeader[] e,
-            DataStructuresBase.ContinuousChannelHeader[] c)
+        public bool Init(FileBase.SelectiveLoadParameters sl, DataStructuresBase.FileHeader fh, DataStructuresBase.SpikeChanHeader[] spikeHeaders, DataStructuresBase.EventHeader[] eventHeaders,
+            DataStructuresBase.ContinuousChannelHeader[] continuousHeaders)
         {
             if (sl != null) loadParameters = sl;
-            s = s ?? new DataStructuresBase.SpikeChanHeader[0];
-            e = e ?? new DataStructuresBase.EventHeader[0];
-            c = c ?? new DataStructuresBase.ContinuousChannelHeader[0];
+            spikeHeaders = spikeHeaders ?? new DataStructuresBase.SpikeChanHeader[0];
+            eventHeaders = eventHeaders ?? new DataStructuresBase.EventHeader[0];
+            continuousHeaders = continuousHeaders ?? new DataStructuresBase.ContinuousChannelHeader[0];
             switch (EventAggregator.TrodalDetectMode)
             {
                 case EventAggregator.TrodalDetectModeEnum.ForceSingle: fh.Trodalness = 1; break;
@@ -240,17 +240,17 @@ namespace ClassLibraryShared
             }
             Trodalness = (fh.Trodalness == 2 || fh.Trodalness == 4) ? fh.Trodalness : 1;
 
-            int[] spikeIDs = Array.ConvertAll(s, h => h == null ? -1 : h.ChannelID);
-            EventIDs = Array.ConvertAll(e, h => h == null ? -1 : h.EventID);
-            ContinuousIDs = Array.ConvertAll(c, h => h == null ? -1 : h.ChannelID);
+            int[] spikeIDs = Array.ConvertAll(spikeHeaders, h => h == null ? -1 : h.ChannelID);
+            EventIDs = Array.ConvertAll(eventHeaders, h => h == null ? -1 : h.EventID);
+            ContinuousIDs = Array.ConvertAll(continuousHeaders, h => h == null ? -1 : h.ChannelID);
             fh.getIndexFromSpikeChannelID = IndexTable(spikeIDs, fh.TSCounts.GetLength(0));
             fh.getIndexFromEventChannelID = IndexTable(EventIDs, fh.EVCounts.Length);
             fh.getIndexFromSlowChannelID = IndexTable(ContinuousIDs, fh.ContinuousCounts.Length);
 
-            SingleWireArray = new SpikeChannel[s.Length];
-            for (int i = 0; i < s.Length; i++)
+            SingleWireArray = new SpikeChannel[spikeHeaders.Length];
+            for (int i = 0; i < spikeHeaders.Length; i++)
             {
-                int gain = s[i] == null ? 1 : s[i].ChannelSpecificGain;
+                int gain = spikeHeaders[i] == null ? 1 : spikeHeaders[i].ChannelSpecificGain;
                 SingleWireArray[i] = new SpikeChannel(spikeIDs[i])
                 {
                     Trodalness = Trodalness,
@@ -260,20 +260,20 @@ namespace ClassLibraryShared
                     storeTimestamps = loadParameters.MakeSpikeTimestampsAvailable
                 };
             }
-            TrodeArray = new TrodalGroup[(s.Length + Trodalness - 1) / Trodalness];
+            TrodeArray = new TrodalGroup[(spikeHeaders.Length + Trodalness - 1) / Trodalness];
             for (int g = 0; g < TrodeArray.Length; g++)
             {
-                var wires = new SpikeChannel[Math.Min(Trodalness, s.Length - g * Trodalness)];
+                var wires = new SpikeChannel[Math.Min(Trodalness, spikeHeaders.Length - g * Trodalness)];
                 Array.Copy(SingleWireArray, g * Trodalness, wires, 0, wires.Length);
                 TrodeArray[g] = new TrodalGroup(wires) { SortHeader = fh };
             }
 
-            EventTimestamps = new List<long>[e.Length];
-            for (int i = 0; i < e.Length; i++) EventTimestamps[i] = new List<long>();
-            ContinuousChanArray = new ContinuousChannel[c.Length];
-            for (int i = 0; i < c.Length; i++)
-                ContinuousChanArray[i] = new ContinuousChannel(c[i] == null ? fh.ADFrequency : c[i].AdSampleRateApproximate) { blockArray = new List<ContinuousBlockInfo>() };
-            EventAndContinuousCounts = new ScanCounts { NumCountedEvents = new int[e.Length], NumContinuousSamples = new long[c.Length] };
+            EventTimestamps = new List<long>[eventHeaders.Length];
+            for (int i = 0; i < eventHeaders.Length; i++) EventTimestamps[i] = new List<long>();
+            ContinuousChanArray = new ContinuousChannel[continuousHeaders.Length];
+            for (int i = 0; i < continuousHeaders.Length; i++)
+                ContinuousChanArray[i] = new ContinuousChannel(continuousHeaders[i] == null ? fh.ADFrequency : continuousHeaders[i].AdSampleRateApproximate) { blockArray = new List<ContinuousBlockInfo>() };
+            EventAndContinuousCounts = new ScanCounts { NumCountedEvents = new int[eventHeaders.Length], NumContinuousSamples = new long[continuousHeaders.Length] };
             return true;
         }
 

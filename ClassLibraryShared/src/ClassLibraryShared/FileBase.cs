@@ -163,10 +163,10 @@ namespace ClassLibraryShared
                 try
                 {
                     // FileMode.Create truncates an existing file, and FileShare.Read lets others
-                    // read it during writing. This local fs is separate from the reading field fs.
-                    FileStream fs = new FileStream(filepath, FileMode.Create,
+                    // read it during writing.
+                    FileStream writeStream = new FileStream(filepath, FileMode.Create,
                         FileAccess.ReadWrite, FileShare.Read);
-                    bw = new BinaryWriter(fs);
+                    bw = new BinaryWriter(writeStream);
                     allowDataWriting = immediatelyAllowDataWriting;
                 }
                 catch (Exception ex)

@@ -108,7 +108,7 @@ namespace ClassLibraryShared
         void waveFiller(IntPtr data, int sizeInBytes)
         {
             // take values from the circular buffer and write as 16 bit values for 44.1K audio samples (wav file format)
-            int junk;
+            int sample;
             // Removes samples from circularBuffer. Its Remove and IsEmpty take the buffer lock, so
             // this can run while the producer side calls Add.
             byte[] mybuf = new byte[sizeInBytes];
@@ -125,20 +125,20 @@ namespace ClassLibraryShared
                 // The float-to-int cast truncates toward zero. The arithmetic shift gives the
                 // signed high byte, which is clamped to the 16-bit range, e.g. 40000 >> 8 = 156 >
                 // 127 becomes 32767.
-                junk = (int)circularBuffer.Remove();
-                int hbyte = junk >> 8;
+                sample = (int)circularBuffer.Remove();
+                int hbyte = sample >> 8;
                 if (hbyte > 127)
                 {
                     hbyte = 127;
-                    junk = 32767;
+                    sample = 32767;
                 }
                 else if (hbyte < -128)
                 {
                     hbyte = -128;
-                    junk = -32768;
+                    sample = -32768;
                 }
                 // Low byte first, as 16-bit PCM is little-endian.
-                mybuf[idx++] = (byte)(junk & 0xFF);
+                mybuf[idx++] = (byte)(sample & 0xFF);
                 mybuf[idx++] = (byte)hbyte;
                 samplesWritten++;
             }

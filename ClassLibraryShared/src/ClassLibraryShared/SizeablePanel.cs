@@ -23,7 +23,7 @@ namespace ClassLibraryShared
         private bool _overlay;
 
 
-        readonly IntPtr localGraphicsHandle;
+        readonly IntPtr windowHandle;
 
         private bool _triggerErase;
 
@@ -38,7 +38,7 @@ namespace ClassLibraryShared
             SetPanelBackColor(Color.Black);
             _triggerErase = true;
             // Reading Handle forces the window handle to be created during construction.
-            localGraphicsHandle = Handle;
+            windowHandle = Handle;
         }
 
         public bool Overlay

@@ -309,12 +309,9 @@ namespace ClassLibraryShared
                         double originX = v.X - centroidX;
                         double originY = v.Y - centroidY;
 
-                        double distToCentroidX = x - v.X;
-                        double distToCentroidY = y - v.Y;
-
                         // A positive dot product of centroid→vertex and vertex→point means the
                         // point is beyond the vertex, outside the shape.
-                        if (originX * distToCentroidX + originY * distToCentroidY > 0)
+                        if (originX * distX + originY * distY > 0)
                         {
                             isJustOutsideVertex = true;
                         }
@@ -412,32 +409,32 @@ namespace ClassLibraryShared
         }
         public void AddVertexToSortPolygon(double sortParam1, double sortParam2)
         {
-            int maxVertexIndex = SortPolygonList.Count - 1;
+            int lastPolygonIndex = SortPolygonList.Count - 1;
 
-            if (maxVertexIndex < 0) return;
-            Polygon p = SortPolygonList[maxVertexIndex];
+            if (lastPolygonIndex < 0) return;
+            Polygon p = SortPolygonList[lastPolygonIndex];
             if (p.IsClosed == true) return;
             p.AddVertex(sortParam1,sortParam2);
         }
 
         public void MoveMostRecentlyAddedVertex(double x, double y)
         {
-            int maxVertexIndex = SortPolygonList.Count - 1;
-            if (maxVertexIndex < 0) return;
+            int lastPolygonIndex = SortPolygonList.Count - 1;
+            if (lastPolygonIndex < 0) return;
 
-            Polygon p = SortPolygonList[maxVertexIndex];
+            Polygon p = SortPolygonList[lastPolygonIndex];
             if (p.IsClosed == true) return;
             p.ChangeVertex(x,y);
         }
 
         public void CancelSortPolygon()
         {
-            int maxVertexIndex = SortPolygonList.Count - 1;
-            if (maxVertexIndex < 0) return;
+            int lastPolygonIndex = SortPolygonList.Count - 1;
+            if (lastPolygonIndex < 0) return;
 
-            if (SortPolygonList[maxVertexIndex].IsClosed == true) return;
+            if (SortPolygonList[lastPolygonIndex].IsClosed == true) return;
 
-            SortPolygonList.RemoveAt(maxVertexIndex);
+            SortPolygonList.RemoveAt(lastPolygonIndex);
         }
 
         /// <summary>

@@ -88,10 +88,8 @@ public partial class TimeRangeZoomer : UserControl
         void UpdateRangeTimeDisplay()
         {
             GetRangeFromTrackbar();
-            TimeSpan t = TimeSpan.FromSeconds(startSeconds);
-            TimeSpan q = TimeSpan.FromSeconds(endSeconds);
-            textBoxStartTime.Text = FormatTime(t);
-            textBoxEndTime.Text = FormatTime(q);
+            textBoxStartTime.Text = FormatTime(TimeSpan.FromSeconds(startSeconds));
+            textBoxEndTime.Text = FormatTime(TimeSpan.FromSeconds(endSeconds));
         }
         private void textBoxEndTime_VisibleChanged(object sender, EventArgs e)
         {

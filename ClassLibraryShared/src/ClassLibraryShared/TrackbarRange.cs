@@ -47,9 +47,9 @@ namespace ClassLibraryShared
             SetStyle(ControlStyles.AllPaintingInWmPaint, true);
             SetStyle(ControlStyles.OptimizedDoubleBuffer, true);
 
-            Paint += new PaintEventHandler(SelectionRangeSlider_Paint);
-            MouseDown += new MouseEventHandler(SelectionRangeSlider_MouseDown);
-            MouseMove += new MouseEventHandler(SelectionRangeSlider_MouseMove);
+            Paint += new PaintEventHandler(TrackbarRange_Paint);
+            MouseDown += new MouseEventHandler(TrackbarRange_MouseDown);
+            MouseMove += new MouseEventHandler(TrackbarRange_MouseMove);
 
             Resize += new EventHandler(TrackbarRange_Resize);
         }
@@ -174,14 +174,14 @@ namespace ClassLibraryShared
         /// </summary>
         public void SetStartSelectionIndex(long startIndex)
         {
-            long shiftAmount = SelectedMaxIndex - SelectedMinIndex;
+            long selectionWidth = SelectedMaxIndex - SelectedMinIndex;
             if (startIndex < 0)
                 startIndex = 0;
-            if (startIndex + shiftAmount > MaxIndex)
-                startIndex = MaxIndex - shiftAmount;
+            if (startIndex + selectionWidth > MaxIndex)
+                startIndex = MaxIndex - selectionWidth;
 
             selectedMin = startIndex;
-            selectedMax = startIndex + shiftAmount;
+            selectedMax = startIndex + selectionWidth;
 
             if (SelectionChanged != null)
                 SelectionChanged(this, null);
@@ -224,7 +224,7 @@ namespace ClassLibraryShared
             }
         }
 
-        private void SelectionRangeSlider_Paint(object sender, System.Windows.Forms.PaintEventArgs e)
+        private void TrackbarRange_Paint(object sender, System.Windows.Forms.PaintEventArgs e)
         {
             // we do all our own painting so we can double buffer with graphics everywhere
 
@@ -240,8 +240,8 @@ namespace ClassLibraryShared
                 if (selMaxShow == selMinShow)
                     selMaxShow++; // to guarantee that there is an area to paint and something to grab
                 // Min and Abs let an inverted selection still paint.
-                Rectangle blackArea = new Rectangle(Math.Min(selMinShow, selMaxShow), 0, Math.Abs(selMaxShow - selMinShow), Height);
-                e.Graphics.FillRectangle(Brushes.DarkRed, blackArea);
+                Rectangle selectedArea = new Rectangle(Math.Min(selMinShow, selMaxShow), 0, Math.Abs(selMaxShow - selMinShow), Height);
+                e.Graphics.FillRectangle(Brushes.DarkRed, selectedArea);
             }
 
             // Draw entire rectangle around
@@ -253,7 +253,7 @@ namespace ClassLibraryShared
         }
 
 
-        void SelectionRangeSlider_MouseDown(object sender, MouseEventArgs e)
+        void TrackbarRange_MouseDown(object sender, MouseEventArgs e)
         {
             // The mode is chosen once from the press position and kept for the whole drag. Pan
             // start values are stored so the drag offset is measured from the press, not
@@ -267,7 +267,7 @@ namespace ClassLibraryShared
             }
 
             // allow user to "drag" - i.e. mouse may not move, but user still initializes item on a click
-            SelectionRangeSlider_MouseMove(sender, e);
+            TrackbarRange_MouseMove(sender, e);
         }
         /// <summary>
         /// Priority is value marker, then min edge, then max edge, then inside the range. When the
@@ -312,7 +312,7 @@ namespace ClassLibraryShared
                     break;
             }
         }
-        private void SelectionRangeSlider_MouseMove(object sender, MouseEventArgs e)
+        private void TrackbarRange_MouseMove(object sender, MouseEventArgs e)
         {
             if (e.Button != MouseButtons.Left)
             {
