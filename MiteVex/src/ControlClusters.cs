@@ -91,7 +91,7 @@ namespace MiteVex
         private readonly ToolTip toolTipInvalidate = new ToolTip();
         private readonly ToolTip toolTipRevalidate = new ToolTip();
         private readonly ToolTip toolTipDeleteUnit = new ToolTip();
-        public void Init(out GridOfPanels<PanelClusterPlot> _gridArray, DataStructuresBase plx, Control parentControl)
+        public void Init(out GridOfPanels<PanelClusterPlot> gridArray, DataStructuresBase plx, Control parentControl)
         {
             baseControl = new UserControlWithZoom<PanelClusterPlot>(this);
             // The dictionary must be filled before InitializeToolTipsInDictionary reads it.
@@ -112,9 +112,9 @@ namespace MiteVex
 
             // Create a new 2x2 array of DataPanels
             gridArrayRef = new GridOfPanels<PanelClusterPlot>(plx.DataArray.GetNumTrodes(), plx, null, null, true);
-            _gridArray = gridArrayRef;  // Output parameter
+            gridArray = gridArrayRef;  // Output parameter
             this.parentControl = parentControl;
-            baseControl.gridArrayRef = _gridArray;
+            baseControl.gridArrayRef = gridArray;
             gridArrayRef.SetFullScreenMode(PanelGenericPlot.PanelDisplayMode.SingleGroupDisplay);
 
             // The initial zoom is 2^WidebandScaleFactorBits. For example, 4 bits gives 16.

@@ -253,28 +253,27 @@ namespace MiteVex
                     trodalType = "Single channel";
                     break;
             }
-            int numAvailable = 0;
-            for (int trodalgroup = 0; trodalgroup < plx.CurrentReadHeader.NumSpikeChannels; trodalgroup++)
+            int listRow = 0;
+            for (int headerIndex = 0; headerIndex < plx.CurrentReadHeader.NumSpikeChannels; headerIndex++)
             {
-                // numAvailable is the list row for this group; row 0 is always the placeholder, so
-                // the first group lands in row 1.
-                numAvailable++;
-                if (plx.SpikeHeaderArray[trodalgroup] == null) break;
-                int channelID = plx.SpikeHeaderArray[trodalgroup].ChannelID;
-                string displayString = trodalType + " " + plx.SpikeHeaderArray[trodalgroup].ChannelID + ", (" +
+                // Row 0 is always the placeholder, so the first group lands in row 1.
+                listRow++;
+                if (plx.SpikeHeaderArray[headerIndex] == null) break;
+                int channelID = plx.SpikeHeaderArray[headerIndex].ChannelID;
+                string displayString = trodalType + " " + plx.SpikeHeaderArray[headerIndex].ChannelID + ", (" +
                                        plx.CurrentReadHeader.GetTotalSpikeCount(channelID).ToString("N0") + " waveforms)";
 
                 // Existing rows are overwritten in place rather than the list being cleared, so
                 // row indices stay put while spike counts are refreshed.
-                if (listBoxAvailableChannels.Items.Count > numAvailable)
-                    listBoxAvailableChannels.Items[numAvailable] = displayString;
+                if (listBoxAvailableChannels.Items.Count > listRow)
+                    listBoxAvailableChannels.Items[listRow] = displayString;
                 else
                     listBoxAvailableChannels.Items.Add(displayString);
 
                 // Together with the loop's own increment this steps by the group size, so only the
                 // first wire's header of each group gets a row. With 8 spike channels and an
                 // increment of 4, headers 0 and 4 become rows 1 and 2.
-                trodalgroup += increment - 1;
+                headerIndex += increment - 1;
             }
 
             if (keepPreviousSelection)
@@ -409,7 +408,7 @@ namespace MiteVex
         {
             // The point is relative to the list box, which is the control the menu is shown
             // against.
-            var r = new Point(e.X, e.Y);
+            var menuLocation = new Point(e.X, e.Y);
             // This is stored on every mouse-up, not just right-clicks, and it is -1 when the click
             // is not on a row. The delete menu item reads it later.
             rightClickedListBoxIndex = listBoxAvailableChannels.IndexFromPoint(e.X, e.Y);
@@ -422,7 +421,7 @@ namespace MiteVex
                     return;
                 deleteAllDataInThisChannelToolStripMenuItem.Text = "Delete all spike data in channel " + plx.GetChannelIDfromIndex(trodalGroup * plx.CurrentReadHeader.Trodalness) +
                     " \"" + plx.SpikeHeaderArray[trodalGroup * plx.CurrentReadHeader.Trodalness].Name + "\"";
-                contextMenuStripChannelList.Show(listBoxAvailableChannels, r);
+                contextMenuStripChannelList.Show(listBoxAvailableChannels, menuLocation);
             }
         }
 

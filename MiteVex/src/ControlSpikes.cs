@@ -23,11 +23,11 @@ namespace MiteVex
             EventAggregator.DrawHighlightedSpike += EventAggregator_DrawHighlightedSpike;
         }
 
-        public void Init(out GridOfPanels<PanelSpikePlot> _gridArray, DataStructuresBase plx, Control parentControl)
+        public void Init(out GridOfPanels<PanelSpikePlot> gridArray, DataStructuresBase plx, Control parentControl)
         {
             baseControl = new UserControlWithZoom<PanelSpikePlot>(this);
             gridArrayRef = new GridOfPanels<PanelSpikePlot>(plx.DataArray.SingleWireArray.Length, plx, null, null, true);
-            _gridArray = gridArrayRef;
+            gridArray = gridArrayRef;
             baseControl.gridArrayRef = gridArrayRef;
             this.parentControl = parentControl;
             baseControl.SetZoomText();

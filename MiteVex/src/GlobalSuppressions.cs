@@ -1,3 +1,3 @@
 using System.Diagnostics.CodeAnalysis;
 
-[assembly: SuppressMessage("Microsoft.Design", "CA1060:MoveP/InvokeStubsIntoNativeMethodsClasses")]
+[assembly: SuppressMessage("Microsoft.Design", "CA1060:MovePInvokesToNativeMethodsClass")]

@@ -30,7 +30,7 @@ namespace MiteVex
 		private int prevPolygonY = 0;
 		private double startOffsetX;
 		private double startOffsetY;
-		private Task t = null;
+		private Task dotSearchTask = null;
 		private bool triggerRestartDotSearch = false;
 		public static Spike[] spikeClosestToCursor = new Spike[256];
 		private StringBuilder statusTextBuilder = new StringBuilder(2048);
@@ -58,14 +58,14 @@ namespace MiteVex
 		///<seealso cref="PanelClusterPlot_Paint"/>
 		public override void UpdateSelectedRange() // used for "show all times" or "show only in-range spikes" radio buttons
 		{
-			bool isLookingAtSortingPanel = false;
+			bool hasTimeAxis = false;
 			if (gridInfoRef != null && gridInfoRef.PlxRef != null && gridInfoRef.PlxRef.DataArray != null && gridInfoRef.PlxRef.DataArray.TrodeArray != null && TrodalIndex < gridInfoRef.PlxRef.DataArray.TrodeArray.Length)
 			{
 				var trodeGroup = gridInfoRef.PlxRef.DataArray.TrodeArray[TrodalIndex];
 				SpikeChannel spikeChannel = trodeGroup.WireList[0];
-				isLookingAtSortingPanel = (spikeChannel.SortType1 == SortType.ByPrerecordedSpikeData || spikeChannel.SortType2 == SortType.ByPrerecordedSpikeData);
+				hasTimeAxis = (spikeChannel.SortType1 == SortType.ByPrerecordedSpikeData || spikeChannel.SortType2 == SortType.ByPrerecordedSpikeData);
 			}
-			if (controlObject.checkBoxShowInRange.Checked || isLookingAtSortingPanel)
+			if (controlObject.checkBoxShowInRange.Checked || hasTimeAxis)
 			{
 				InvalidateEraseRedraw();
 			}
@@ -182,8 +182,8 @@ namespace MiteVex
 			if (!gridInfoRef.SingleGroupDisplay || Visible)
 			{
 				double rawRange = SORT_POINT_RANGE; //  http://en.wikipedia.org/wiki/Word_%28computer_architecture%29
-				double rawPixelX = GetRaw2PixelFactor(Width, rawRange, gridInfoRef.xMagnification);
-				double rawPixelY = GetRaw2PixelFactor(Height, rawRange, gridInfoRef.yMagnification);
+				double rawToPixelX = GetRaw2PixelFactor(Width, rawRange, gridInfoRef.xMagnification);
+				double rawToPixelY = GetRaw2PixelFactor(Height, rawRange, gridInfoRef.yMagnification);
 				if (reDraw)
 				{
 					if (spikeChannel.HaveStoredSpikeWaveforms)
@@ -237,8 +237,8 @@ namespace MiteVex
 								// scaled to pixels, with y flipped so larger values plot higher.
 								// For example, with a 400 px width, magnification 1 and zero
 								// offset, a raw value of 0 lands at x = 200.
-								float screenx = (float)((Width / 2) + (rawPixelX * (gridInfoRef.xOffset + sp.Sort1)));
-								float screeny = (float)((Height / 2) - (rawPixelY * (gridInfoRef.yOffset + sp.Sort2)));
+								float screenx = (float)((Width / 2) + (rawToPixelX * (gridInfoRef.xOffset + sp.Sort1)));
+								float screeny = (float)((Height / 2) - (rawToPixelY * (gridInfoRef.yOffset + sp.Sort2)));
 								g.DrawLine(penToUse, screenx, screeny, screenx, screeny + 1);
 								numPointsShowing++;
 								if (numPointsShowing > maxNumSpikes)
@@ -292,8 +292,8 @@ namespace MiteVex
 									}
 								}
 
-								float screenx = (float)((Width / 2) + (rawPixelX * (gridInfoRef.xOffset + sp.Sort1)));
-								float screeny = (float)((Height / 2) - (rawPixelY * (gridInfoRef.yOffset + sp.Sort2)));
+								float screenx = (float)((Width / 2) + (rawToPixelX * (gridInfoRef.xOffset + sp.Sort1)));
+								float screeny = (float)((Height / 2) - (rawToPixelY * (gridInfoRef.yOffset + sp.Sort2)));
 								penToUse = GetPen(spike.SortUnitID, false);
 								g.DrawLine(penToUse, screenx, screeny, screenx, screeny + 1);
 								numPointsShowing++;
@@ -326,10 +326,10 @@ namespace MiteVex
 					{
 						if (prevVert != null)
 						{
-							int prevX = Clipped((int)((Width / 2) + (rawPixelX * (gridInfoRef.xOffset + prevVert.X))), Width);
-							int currX = Clipped((int)((Width / 2) + (rawPixelX * (gridInfoRef.xOffset + currVert.X))), Width);
-							int prevY = Clipped((int)((Height / 2) - (rawPixelY * (gridInfoRef.yOffset + prevVert.Y))), Height);
-							int currY = Clipped((int)((Height / 2) - (rawPixelY * (gridInfoRef.yOffset + currVert.Y))), Height);
+							int prevX = Clipped((int)((Width / 2) + (rawToPixelX * (gridInfoRef.xOffset + prevVert.X))), Width);
+							int currX = Clipped((int)((Width / 2) + (rawToPixelX * (gridInfoRef.xOffset + currVert.X))), Width);
+							int prevY = Clipped((int)((Height / 2) - (rawToPixelY * (gridInfoRef.yOffset + prevVert.Y))), Height);
+							int currY = Clipped((int)((Height / 2) - (rawToPixelY * (gridInfoRef.yOffset + currVert.Y))), Height);
 							g.DrawLine(penToUse, prevX, prevY, currX, currY);
 						}
 						prevVert = currVert;
@@ -441,7 +441,7 @@ namespace MiteVex
 				// starts that search here.
 				lock (lockObjectTask)
 				{
-					t = null;
+					dotSearchTask = null;
 					if (triggerRestartDotSearch)
 					{
 						triggerRestartDotSearch = false;
@@ -596,9 +596,9 @@ namespace MiteVex
 					mouseDownLocation = new Point(e.X, e.Y);
 					SortInfo.DeleteAllSortPolygons();
 					double rawRange = SORT_POINT_RANGE;
-					double rawPixelX = GetPixel2RawFactor(Width, rawRange, gridInfoRef.xMagnification);
-					double rawPixelY = GetPixel2RawFactor(Height, rawRange, gridInfoRef.yMagnification);
-					SortInfo.StartSortPolygon((rawPixelX * (e.X - (Width / 2))) - gridInfoRef.xOffset, (rawPixelY * ((Height / 2) - e.Y)) - gridInfoRef.yOffset, false);
+					double pixelToRawX = GetPixel2RawFactor(Width, rawRange, gridInfoRef.xMagnification);
+					double pixelToRawY = GetPixel2RawFactor(Height, rawRange, gridInfoRef.yMagnification);
+					SortInfo.StartSortPolygon((pixelToRawX * (e.X - (Width / 2))) - gridInfoRef.xOffset, (pixelToRawY * ((Height / 2) - e.Y)) - gridInfoRef.yOffset, false);
 					prevPolygonX = e.X;
 					prevPolygonY = e.Y;
 					Invalidate();
@@ -696,7 +696,7 @@ namespace MiteVex
 						// A new search starts only when none exists or the last one has finished.
 						// Otherwise the restart flag set just above redirects the running search
 						// to the new cursor position.
-						startTask = (t == null || t.Status == TaskStatus.RanToCompletion);
+						startTask = (dotSearchTask == null || dotSearchTask.Status == TaskStatus.RanToCompletion);
 					}
 					if (startTask)
 					{
@@ -717,7 +717,7 @@ namespace MiteVex
 
 		private void startThreadedDotSearch(int cursorX, int cursorY)
 		{
-			t = Task.Factory.StartNew(() =>
+			dotSearchTask = Task.Factory.StartNew(() =>
 			{
 				FindDotNearCursor(cursorX, cursorY);
 			});

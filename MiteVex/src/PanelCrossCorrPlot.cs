@@ -160,27 +160,26 @@ namespace MiteVex {
           // Signed lag of the pointer from the cell centre, negative to the left.
           double clickedXmilliseconds = (e.X - mx) / pixelsPerBin * h.BinWidthMilliseconds;
 
-          // Get some details about this histogram bin, including its tallest bin
-          double tallestBinStart;
-          int tallestBinIndex;
-          int tallestBinCount = h.GetCountFromMillisecond(clickedXmilliseconds, out tallestBinStart, out tallestBinIndex, HistogramMode.LeftJustify);
-          double tallestBinEnd = tallestBinStart + h.BinWidthMilliseconds;
+          // The bin under the pointer: its start, index and count.
+          double hoveredBinStart;
+          int hoveredBinIndex;
+          int hoveredBinCount = h.GetCountFromMillisecond(clickedXmilliseconds, out hoveredBinStart, out hoveredBinIndex, HistogramMode.LeftJustify);
+          double hoveredBinEnd = hoveredBinStart + h.BinWidthMilliseconds;
 
-          // Get the y of the tallest bin
-          var binY = GetYcoordFromBin(h, tallestBinIndex, iReference, nUnits);
+          // The y of that bin's bar top
+          var binY = GetYcoordFromBin(h, hoveredBinIndex, iReference, nUnits);
           // Screen y grows downward, so e.Y > binY means the pointer is below the bar top, inside
           // the bar.
           if (e.Y > binY) {
-            // If the mouse is hovering over the tallest bin or above it, make the tooltip
-            // active and set it to show the tallest bin's X axis value in seconds
+            // Inside the bar the tooltip is active and shows the bin's centre in seconds
             toolTip.Active = true;
-            toolTip.SetToolTip(this, "bin center " + Tools.formatValue((tallestBinStart + h.BinWidthMilliseconds / 2.0) / 1000.0, 2) + "s\r\n" + tallestBinCount + " spikes");
+            toolTip.SetToolTip(this, "bin center " + Tools.formatValue((hoveredBinStart + h.BinWidthMilliseconds / 2.0) / 1000.0, 2) + "s\r\n" + hoveredBinCount + " spikes");
           } else {
-            // If the mouse is below the tallest bin, make sure tooltip is hidden
+            // Above the bar the tooltip is hidden
             toolTip.Active = false;
           }
 
-          controlObject.textBoxStatus.Text = string.Format("bin time: {0:0.0} to {1:0.0}ms\r\n{2} spikes", tallestBinStart, tallestBinEnd, tallestBinCount);
+          controlObject.textBoxStatus.Text = string.Format("bin time: {0:0.0} to {1:0.0}ms\r\n{2} spikes", hoveredBinStart, hoveredBinEnd, hoveredBinCount);
         }
       }
 

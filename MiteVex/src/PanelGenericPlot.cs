@@ -457,21 +457,21 @@ namespace MiteVex {
 					// milliseconds, undoing xMagnification and Width, and taking the time range
 					// from histogram 0.
 					double ms = e.X * isiHistos[0].MaxBinMilliseconds / gridInfoRef.xMagnification / Width;
-					double improvedMS;
-					int improvedBin;
+					double binStartMs;
+					int binIndex;
 					// The count and the y position both come from the histogram indexed by
 					// SubpanelIndex, while DrawHistograms indexes by ChannelIndex, so the two
 					// indexes must refer to the same unit.
-					int count = isiHistos[SubpanelIndex].GetCountFromMillisecond(ms, out improvedMS, out improvedBin, HistogramMode.LeftJustify);
+					int count = isiHistos[SubpanelIndex].GetCountFromMillisecond(ms, out binStartMs, out binIndex, HistogramMode.LeftJustify);
 
-					int isiYpos = GetYcoordFromBin(isiHistos[SubpanelIndex], improvedBin);
+					int isiYpos = GetYcoordFromBin(isiHistos[SubpanelIndex], binIndex);
 					// The bin tooltip turns on only while the cursor is within 30 px vertically of
 					// the bin's drawn height, and only for a non-empty bin; anywhere else the
 					// general window tooltip is switched back on.
 					if (Math.Abs(e.Y - isiYpos) < 30) {
 						if (count > 0) {
 							toolTipHistogramBin.Active = true;
-							toolTipHistogramBin.SetToolTip(this, "bin " + QuaneTia.Tools.formatValue(improvedMS/1000, 2, false) + "s" + "\r\n" + count.ToString() + " spikes");
+							toolTipHistogramBin.SetToolTip(this, "bin " + QuaneTia.Tools.formatValue(binStartMs/1000, 2, false) + "s" + "\r\n" + count.ToString() + " spikes");
 							toolTipEntireWindow.Active = false;
 						}
 					} else {

@@ -169,9 +169,9 @@ namespace MiteVex
         /// Draws up to MAX_SPIKES_DRAWN waveforms plus the spike nearest the cursor, either through
         /// GDI calls on the device context or through Graphics.DrawLines.
         /// </summary>
-        private void plotSpikeWaves(Graphics g, int chanIndex, int numSpikes, ref EphysDataArray.Spike[] sc, double voltageRange, double _softwareGain, float voltsPerQuantum)
+        private void plotSpikeWaves(Graphics g, int chanIndex, int numSpikes, ref EphysDataArray.Spike[] spikes, double voltageRange, double _softwareGain, float voltsPerQuantum)
         {
-            if (sc == null || sc.Length == 0 || sc[0].RawWaveform == null)
+            if (spikes == null || spikes.Length == 0 || spikes[0].RawWaveform == null)
                 return;
 
             int nSampleX = sch.NumPointsWaves;
@@ -222,7 +222,7 @@ namespace MiteVex
                 }
                 else
                 {
-                    s = sc[i];
+                    s = spikes[i];
                     isClosestSpikeToCursor = false;
                 }
 
@@ -241,7 +241,7 @@ namespace MiteVex
                     {
                         if (controlObject.checkBoxShowInRange.Checked)
                         {
-                            timestampTicks = sc[i].TimestampTicks;
+                            timestampTicks = spikes[i].TimestampTicks;
                             if (timestampTicks < EventAggregator.SelectedFileRegionTrackBarRange.SelectedMinIndex)
                             {
                                 // Spikes before the selected region are skipped one stride at a
@@ -264,18 +264,18 @@ namespace MiteVex
                     else
                         ++numTotalType1;
 
-                    Pen color = GetPen(sortUnitID, isClosestSpikeToCursor);
+                    Pen pen = GetPen(sortUnitID, isClosestSpikeToCursor);
 
                     if (useWin32)
                     {
                         // A GDI pen is created only when the colour changes; the previous one is
                         // deselected and deleted first.
-                        if (color.Color != previousColor)
+                        if (pen.Color != previousColor)
                         {
                             if (cPen != IntPtr.Zero)
                                 GDI.DeleteObject(GDI.SelectObject(Hdc, oldPen));
 
-                            cPen = GDI.CreatePen(GDI.PenStyle.PS_GEOMETRIC, (int)color.Width, (uint)ColorTranslator.ToWin32(color.Color));
+                            cPen = GDI.CreatePen(GDI.PenStyle.PS_GEOMETRIC, (int)pen.Width, (uint)ColorTranslator.ToWin32(pen.Color));
                             oldPen = GDI.SelectObject(Hdc, cPen);
                         }
                     }
@@ -285,23 +285,23 @@ namespace MiteVex
                     }
 
                     // The first point is offset by a fifth of a sample step from the left edge.
-                    float rawOffsetX = fXScale / 5;
+                    float pointX = fXScale / 5;
                     for (int j = 0; j < nSampleX; ++j)
                     {
                         float pointY = nMidY - (fYScale * s.RawWaveform[j]);
                         if (j > 0)
                         {
-                            rawOffsetX += fXScale;
+                            pointX += fXScale;
                         }
 
                         if (useWin32)
                         {
-                            win32SpikesPointList[j].X = (int)rawOffsetX;
+                            win32SpikesPointList[j].X = (int)pointX;
                             win32SpikesPointList[j].Y = (int)pointY;
                         }
                         else
                         {
-                            paintSpikesPointList[j].X = (int)rawOffsetX;
+                            paintSpikesPointList[j].X = (int)pointX;
                             paintSpikesPointList[j].Y = (int)pointY;
                         }
                     }
@@ -315,7 +315,7 @@ namespace MiteVex
                         // DrawLines needs at least two points.
                         if (paintSpikesPointList.Length >= 2)
                         {
-                            g.DrawLines(color, paintSpikesPointList);
+                            g.DrawLines(pen, paintSpikesPointList);
                         }
                     }
                 }
@@ -344,7 +344,7 @@ namespace MiteVex
                 // Resetting Length reuses the builder's buffer instead of allocating a new one.
                 statusTextBuilder.Length = 0;
 
-                var rangeHigh = gridInfoRef.PlxRef.GetVoltageRangeAtElectrode(ChannelIndex);
+                var voltageRangeAtElectrode = gridInfoRef.PlxRef.GetVoltageRangeAtElectrode(ChannelIndex);
                 statusTextBuilder.Append("Channel " + (ChannelIndex + 1) + "\r\n");
                 if (gridInfoRef.PlxRef.SpikeHeaderArray[ChannelIndex] != null)
                 {
@@ -356,10 +356,10 @@ namespace MiteVex
                     statusTextBuilder.Append("Time range:\r\n " + Tools.formatValue(numSecondsBefore, 2, false) + "s to " + Tools.formatValue(numSecondsAfter, 2, false) + "s\r\n\r\n");
 
                     // Get the Y range (symmetrical around zero)
-                    statusTextBuilder.Append("Voltage range:\r\n  " + Tools.formatValue(-rangeHigh / 2 / gridInfoRef.yMagnification, 2, false) + "V - " + Tools.formatValue(rangeHigh / 2 / gridInfoRef.yMagnification, 2, false) + "V\r\n\r\n");
+                    statusTextBuilder.Append("Voltage range:\r\n  " + Tools.formatValue(-voltageRangeAtElectrode / 2 / gridInfoRef.yMagnification, 2, false) + "V - " + Tools.formatValue(voltageRangeAtElectrode / 2 / gridInfoRef.yMagnification, 2, false) + "V\r\n\r\n");
 
                     statusTextBuilder.Append("X = " + Tools.formatValue(GetTimeSecondsFromXPixels(x), 2, false) + "s\r\n");
-                    statusTextBuilder.Append("Y = " + Tools.formatValue(GetVoltageFromYPixels(y, rangeHigh), 2, false) + "V\r\n\r\n");
+                    statusTextBuilder.Append("Y = " + Tools.formatValue(GetVoltageFromYPixels(y, voltageRangeAtElectrode), 2, false) + "V\r\n\r\n");
                 }
                 if (controlObject != null)
                 {
@@ -422,7 +422,7 @@ namespace MiteVex
                 Cursor = Cursors.Cross;
             }
 
-            var rangeHigh = gridInfoRef.PlxRef.GetVoltageRangeAtElectrode(ChannelIndex);
+            var voltageRangeAtElectrode = gridInfoRef.PlxRef.GetVoltageRangeAtElectrode(ChannelIndex);
             if (isDrawingIntersectionLine)
             {
                 SortInfo.IntersectionSegment.EndPoints[1].SampleNum = GetTimeSamplesFromXPixels(e.X);
@@ -431,7 +431,7 @@ namespace MiteVex
             }
             else if (isDraggingVoltageThreshold)
             {
-                SortInfo.ThresholdVoltage = GetVoltageFromYPixels(e.Y, rangeHigh);
+                SortInfo.ThresholdVoltage = GetVoltageFromYPixels(e.Y, voltageRangeAtElectrode);
                 InvalidateEraseRedraw();
                 // The tooltip is refreshed only when the pointer moves vertically.
                 if (e.Y != oldCursorY)
@@ -670,9 +670,9 @@ namespace MiteVex
         /// Uses the same mapping as GetYPixelsFromVoltage and the same clipping as the drawn line,
         /// so the grab zone matches what is shown.
         /// </summary>
-        private bool IsNearVoltageThreshold(SortInformationTrodalGroup vui, int yCoord)
+        private bool IsNearVoltageThreshold(SortInformationTrodalGroup sortInfo, int yCoord)
         {
-            int pixels = (int)((Height / 2) - vui.ThresholdVoltage * GetRaw2PixelFactor(Height, gridInfoRef.PlxRef.GetVoltageRangeAtElectrode(ChannelIndex), gridInfoRef.yMagnification));
+            int pixels = (int)((Height / 2) - sortInfo.ThresholdVoltage * GetRaw2PixelFactor(Height, gridInfoRef.PlxRef.GetVoltageRangeAtElectrode(ChannelIndex), gridInfoRef.yMagnification));
 
             return IsNear(yCoord, Clipped(pixels, Height));
         }

@@ -803,11 +803,11 @@ namespace MiteVex
                     return;
                 }
             }
-            string dialogResult = FormPreferences.BrowseForNewFolder(medPCfolder);
+            string chosenFolder = FormPreferences.BrowseForNewFolder(medPCfolder);
             // Empty, cancelled or nonexistent selections leave ScriptFolder unchanged.
-            if (dialogResult != null && dialogResult != "" && Directory.Exists(dialogResult))
+            if (chosenFolder != null && chosenFolder != "" && Directory.Exists(chosenFolder))
             {
-                ScriptFolder = dialogResult;
+                ScriptFolder = chosenFolder;
             }
         }
 
