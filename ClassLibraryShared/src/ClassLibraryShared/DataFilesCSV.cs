@@ -231,10 +231,8 @@ namespace ClassLibraryShared
                     StringBuilder outstr = new StringBuilder("");
                     bool unknownChannelIDFound = false;
 
-                    // This value is overwritten at once. The largest timestamp is always
-                    // recomputed from the data lines.
-                    long largestTimestamp = (long)(CurrentReadHeader.LastTimestampTicks);
-                    largestTimestamp = 0;
+                    // The largest timestamp is always recomputed from the data lines.
+                    long largestTimestamp = 0;
                     int printCount = 0;
                     int numSpikeChannels = DataArray.SingleWireArray.Length;
                     StringBuilder sb = new StringBuilder();

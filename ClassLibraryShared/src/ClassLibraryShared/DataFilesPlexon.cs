@@ -425,10 +425,8 @@ namespace ClassLibraryShared
                     StringBuilder SwBuffer = new StringBuilder("");
                     bool badChanId = false;
 
-                    // This value is overwritten on the next line. lastTS is then built only from
-                    // the block timestamps seen during the scan.
-                    long lastTS = (long)CurrentReadHeader.LastTimestampTicks; // All continuous channel events have same time duration
-                    lastTS = 0;
+                    // lastTS is built only from the block timestamps seen during the scan.
+                    long lastTS = 0;
 
                     int updateRTB = 0;
                     int numSingleChannels = DataArray.SingleWireArray == null ? 0 : DataArray.SingleWireArray.Length;
